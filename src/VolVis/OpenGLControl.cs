@@ -1,0 +1,133 @@
+namespace VolVis {
+    using System;
+    using System.Runtime.CompilerServices;
+    using System.Runtime.InteropServices;
+    using System.Windows.Forms;
+    using Microsoft.VisualC;
+
+    public class OpenGLControl : Control {
+        protected unsafe HDC__* DeviceContext;
+
+        protected unsafe HGLRC__* RenderContext;
+
+        public unsafe OpenGLControl() {
+            bool flag = false;
+            try {
+                this.DeviceContext = null;
+                this.RenderContext = null;
+                CreateParams createParams = this.CreateParams;
+                // Win32 class styles CS_VREDRAW | CS_HREDRAW (3) and CS_OWNDC (32); an OpenGL
+                // context needs a device context that stays with the window.
+                createParams.ClassStyle |= 3 | 32;
+                // All painting goes through OnPaint and the background is never erased, so GL
+                // output is not overdrawn by GDI between frames.
+                this.SetStyle(
+                    ControlStyles.UserPaint | ControlStyles.Opaque | ControlStyles.ResizeRedraw | ControlStyles.AllPaintingInWmPaint,
+                    true
+                );
+                // GL does its own double buffering through SwapBuffers; a WinForms back buffer
+                // would hide the GL surface.
+                this.SetStyle(ControlStyles.OptimizedDoubleBuffer, false);
+                this.Dock = DockStyle.Fill;
+                this.DoubleBuffered = false;
+                flag = true;
+            } finally {
+                // If any step threw, release the control here because the caller never receives
+                // the half-built object.
+                if (!flag) {
+                    base.Dispose(true);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The handle field is left as it is after deletion, so this must run at most once, from
+        /// Dispose.
+        /// </summary>
+        private unsafe void DeleteRenderContext() {
+            HGLRC__* hglrc__ = (HGLRC__*)this.RenderContext;
+            if (hglrc__ != null) {
+                Module1.wglDeleteContext((HGLRC__*)hglrc__);
+            }
+        }
+
+        /// <summary>
+        /// Draws three passes on one frame: 3D perspective, aspect-corrected 2D, then a HUD in
+        /// pixel coordinates.
+        /// </summary>
+        protected override unsafe void OnPaint(PaintEventArgs e) {
+            double num2 = (double)this.Height;
+            double num = (double)this.Width;
+            double num5;
+            double num4;
+            // The shorter side always spans -0.5..0.5. At 800x600, num4 = 0.5 and num5 = 800 /
+            // 1200 = 0.667.
+            if (num2 <= num) {
+                num4 = 0.5;
+                num5 = num / (num2 * 2.0);
+            } else {
+                num4 = num2 / (num * 2.0);
+                num5 = 0.5;
+            }
+            // GL_COLOR_BUFFER_BIT | GL_DEPTH_BUFFER_BIT.
+            Module1.glClear(16640U);
+            Module1.glMatrixMode(5889U);
+            Module1.glLoadIdentity();
+            Module1.gluPerspective(45.0, num / num2, 0.01, 100.0);
+            Module1.glMatrixMode(5888U);
+            Module1.glLoadIdentity();
+            this.OnRenderScene();
+            Module1.glMatrixMode(5889U);
+            Module1.glLoadIdentity();
+            Module1.gluOrtho2D(-num5, num5, -num4, num4);
+            Module1.glMatrixMode(5888U);
+            Module1.glLoadIdentity();
+            this.OnRenderScene2D();
+            Module1.glMatrixMode(5889U);
+            Module1.glLoadIdentity();
+            // One unit per pixel with the origin at the bottom left, so HUD code can place items
+            // in window pixels.
+            Module1.gluOrtho2D(0.0, num - 1.0, 0.0, num2 - 1.0);
+            Module1.glMatrixMode(5888U);
+            Module1.glLoadIdentity();
+            this.OnRenderHUD();
+            // Swap only after all three passes, otherwise a partial frame would be shown.
+            Module1.SwapBuffers((HDC__*)this.DeviceContext);
+            base.OnPaint(e);
+        }
+
+        protected override void OnResize(EventArgs e) {
+            this.OnResize();
+            base.OnResize(e);
+        }
+
+        protected void OnResize() {
+            Module1.glViewport(0, 0, base.Width, base.Height);
+        }
+
+        protected virtual void OnRenderScene() {
+        }
+
+        protected virtual void OnRenderScene2D() {
+        }
+
+        protected virtual void OnRenderHUD() {
+        }
+
+        /// <summary>
+        /// The GL context is deleted before the window handle goes away; base.Dispose still runs if
+        /// deletion throws.
+        /// </summary>
+        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing) {
+            if (disposing) {
+                try {
+                    this.DeleteRenderContext();
+                } finally {
+                    base.Dispose(true);
+                }
+            } else {
+                base.Dispose(false);
+            }
+        }
+    }
+}

@@ -1,0 +1,607 @@
+namespace VolVis {
+    using System;
+    using System.Drawing;
+    using System.Runtime.CompilerServices;
+    using System.Runtime.InteropServices;
+    using System.Windows.Forms;
+
+    internal partial class VolumeRenderControl : OpenGLControl {
+        /// <summary>
+        /// Bit 16 marks 2D slice modes and bit 32 marks 3D slice modes; the low bits select the
+        /// axis. Free is 0, so masking against Free tests for "no bit set".
+        /// </summary>
+        public enum RenderMode {
+            Free,
+            Slice2D = 16,
+            XY2D = 16,
+            XZ2D = 17,
+            YZ2D = 18,
+            Slice3D = 32,
+            XY = 32,
+            XZ = 33,
+            YZ = 34
+        }
+
+        protected unsafe VolumeData* pVolumeData;
+
+        protected RenderMode renderMode;
+
+        /// <summary>
+        /// Index in quarter-voxel steps, used only by the 2D modes; the 3D modes take the slice
+        /// straight from setSlice.
+        /// </summary>
+        protected ushort nSlice;
+
+        protected float fSlice;
+
+        protected uint nSliceTextureID;
+
+        protected uint nVolumeID;
+
+        protected uint nGradientID;
+
+        protected unsafe ushort* pSlice;
+
+        protected unsafe float* fvSliceVertexCoordinates;
+
+        protected unsafe float* fvSliceTextureCoordinates;
+
+        protected unsafe ShaderProgram* pshTransferTexture;
+
+        protected unsafe ShaderProgram* pshTransferVolume;
+
+        protected uint nTransferTextureID;
+
+        protected float fDistance;
+
+        protected uint nFBFrontTexture;
+
+        protected uint nFBBackTexture;
+
+        protected uint nFBFront;
+
+        protected uint nFBBack;
+
+        protected unsafe Quaternion* pqRotation;
+
+        protected unsafe Vector3* pvLight;
+
+        protected bool b32BitFBO;
+
+        protected bool bInterleave;
+
+        protected float fSpecular;
+
+        protected float fStep;
+
+        protected float fThreshold;
+
+        protected unsafe ShaderProgram* pshVolume;
+
+        protected Point ptMouse;
+
+        public unsafe VolumeRenderControl() {
+            bool flag = false;
+            try {
+                this.pVolumeData = null;
+                this.renderMode = RenderMode.Free;
+                this.nSlice = (ushort)0;
+                this.fSlice = 0F;
+                this.pSlice = null;
+                // Four vertices of x,y floats for the slice quad (8 floats).
+                this.fvSliceVertexCoordinates = (float*)Module1.AllocateMemory(32U);
+                // Four vertices with up to three texture coordinates each (12 floats); the 2D
+                // modes use only the first 8.
+                this.fvSliceTextureCoordinates = (float*)Module1.AllocateMemory(48U);
+                this.pshTransferTexture = null;
+                this.pshTransferVolume = null;
+                this.fDistance = -2F;
+                // Rotation starts as the identity, with the first component 1 and the others 0.
+                Quaternion* rotation = (Quaternion*)Module1.NewObject(16U);
+                bool rotationCreated = false;
+                try {
+                    if (rotation != null) {
+                        *(float*)rotation = 1f;
+                        *(float*)((int)rotation + 4) = 0f;
+                        *(float*)((int)rotation + 8) = 0f;
+                        *(float*)((int)rotation + 12) = 0f;
+                        Quaternion* initializedRotation = (Quaternion*)rotation;
+                        rotationCreated = true;
+                        this.pqRotation = initializedRotation;
+                    } else {
+                        this.pqRotation = null;
+                        rotationCreated = true;
+                    }
+                } finally {
+                    if (!rotationCreated) {
+                        Module1.delete(rotation);
+                    }
+                }
+                Vector3* lightVector;
+                // 24 bytes: three floats, then three 32-bit pointers at +12, +16 and +20 to those
+                // floats. This layout assumes a 32-bit process.
+                Vector3* light = (Vector3*)Module1.NewObject(24U);
+                bool lightCreated = false;
+                try {
+                    if (light != null) {
+                        *(int*)((int)light + 12) = (int)light;
+                        Vector3* lightY = (Vector3*)((int)light + 4);
+                        *(int*)((int)light + 16) = (int)lightY;
+                        Vector3* lightZ = (Vector3*)((int)light + 8);
+                        *(int*)((int)light + 20) = (int)lightZ;
+                        *(float*)light = 1f;
+                        *(float*)lightY = -1f;
+                        *(float*)lightZ = -1f;
+                        lightVector = (Vector3*)light;
+                        lightCreated = true;
+                    } else {
+                        lightVector = null;
+                        lightCreated = true;
+                    }
+                } finally {
+                    if (!lightCreated) {
+                        Module1.delete(light);
+                    }
+                }
+                this.pvLight = lightVector;
+                // The initial direction (1, -1, -1) becomes unit length, about (0.577, -0.577,
+                // -0.577).
+                Module1.NormalizeVector(this.pvLight);
+                this.b32BitFBO = false;
+                this.bInterleave = true;
+                this.fSpecular = 100f;
+                this.fStep = 0.005f;
+                this.fThreshold = 0.00125f;
+                flag = true;
+            } finally {
+                if (!flag) {
+                    base.Dispose(true);
+                }
+            }
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool get32BitFBO() {
+            return this.b32BitFBO;
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool getInterleave() {
+            return this.bInterleave;
+        }
+
+        public RenderMode getRenderMode() {
+            return this.renderMode;
+        }
+
+        public unsafe ushort getSlice() {
+            if (pVolumeData != null) {
+                return nSlice;
+            } else {
+                return 0;
+            }
+        }
+
+        /// <summary>
+        /// Slices are a quarter voxel apart and the count is 4n - 2. With n = 64 this gives 254, so
+        /// indices 0..253 map to texture coordinates 0.0078..0.996 in setSlice.
+        /// </summary>
+        public unsafe ushort getSliceCount() {
+            VolumeData* pData = pVolumeData;
+            ushort result;
+            if (pData == null) {
+                result = 0;
+            } else {
+                switch (this.renderMode) {
+                    case RenderMode.XY2D:
+                    case RenderMode.XY:
+                        result = (ushort)(*(int*)((int)pData + 8) * 4 - 2);
+                        break;
+                    case RenderMode.XZ2D:
+                    case RenderMode.XZ:
+                        result = (ushort)(*(int*)((int)pData + 4) * 4 - 2);
+                        break;
+                    case RenderMode.YZ2D:
+                    case RenderMode.YZ:
+                        result = (ushort)(*(int*)pData * 4 - 2);
+                        break;
+                    default:
+                        result = 0;
+                        break;
+                }
+            }
+            return result;
+        }
+
+        public float getSpecular() {
+            return this.fSpecular;
+        }
+
+        public float getStep() {
+            return this.fStep;
+        }
+
+        public float getThreshold() {
+            return this.fThreshold;
+        }
+
+        /// <summary>
+        /// A precision change reallocates the framebuffer textures, so it must not happen during a
+        /// paint.
+        /// </summary>
+        public unsafe void set32BitFBO([MarshalAs(UnmanagedType.U1)] bool enable) {
+            this.b32BitFBO = enable;
+            this.updateFrameBufferObjects();
+            this.Invalidate();
+        }
+
+        public unsafe void setInterleave([MarshalAs(UnmanagedType.U1)] bool interleave) {
+            this.bInterleave = interleave;
+            this.Invalidate();
+        }
+
+        public unsafe void setRenderMode(RenderMode rm) {
+            if (this.renderMode != rm) {
+                this.renderMode = rm;
+                // Any 2D or 3D slice mode. The old slice buffer is freed so that updateSlice
+                // allocates one sized for the new axis.
+                if ((rm & (RenderMode.Slice2D | RenderMode.Slice3D)) != RenderMode.Free) {
+                    // An index from a longer axis could point past the new axis, so it restarts at
+                    // 0.
+                    if (this.nSlice > this.getSliceCount()) {
+                        this.nSlice = (ushort)0;
+                    }
+                    ushort* ptr = (ushort*)this.pSlice;
+                    if (ptr != (ushort*)0) {
+                        Module1.FreeMemory(ptr);
+                        this.pSlice = null;
+                    }
+                    this.updateSlice();
+                } else if (rm == RenderMode.Free) {
+                    this.updateFrameBufferObjects();
+                }
+                this.Invalidate();
+            }
+        }
+
+        public unsafe void setSlice(ushort slice) {
+            float val;
+            VolumeData* pData = pVolumeData;
+            if (pData != null) {
+                VolumeRenderControl.RenderMode rm = renderMode;
+                // Only the 2D modes store the index and skip repeats; the 3D modes write the new
+                // coordinate each time.
+                if ((rm & RenderMode.XY2D) != RenderMode.Free) {
+                    if (nSlice == slice) {
+                        return;
+                    }
+                    nSlice = slice;
+                }
+                switch (rm) {
+                    case RenderMode.XY2D:
+                        this._updateSliceTextureXY();
+                        break;
+                    case RenderMode.XZ2D:
+                        this._updateSliceTextureXZ();
+                        break;
+                    case RenderMode.YZ2D:
+                        this._updateSliceTextureYZ();
+                        break;
+                    case RenderMode.XY:
+                        // Centres on voxel samples: slice 0 of a 64-deep axis gives 0.5 / 64 =
+                        // 0.0078. The value is written into the third coordinate of all four
+                        // vertices.
+                        val = (float)(((uint)slice * 0.25 + 0.5) / (float)(*(int*)((nint)pData + 8)));
+                        fvSliceTextureCoordinates[2] = 
+                            fvSliceTextureCoordinates[5] = 
+                            fvSliceTextureCoordinates[8] = 
+                            fvSliceTextureCoordinates[11] = val;
+                        break;
+                    case RenderMode.XZ:
+                        val = (float)(((uint)slice * 0.25 + 0.5) / (float)(*(int*)((nint)pData + 4)));
+                        fvSliceTextureCoordinates[1] =
+                            fvSliceTextureCoordinates[4] =
+                            fvSliceTextureCoordinates[7] =
+                            fvSliceTextureCoordinates[10] = val;
+                        break;
+                    case RenderMode.YZ:
+                        val = (float)(((uint)slice * 0.25 + 0.5) / (float)(*(int*)pData));
+                        fvSliceTextureCoordinates[0] = 
+                            fvSliceTextureCoordinates[3] = 
+                            fvSliceTextureCoordinates[6] =
+                            fvSliceTextureCoordinates[9] = val;
+                        break;
+                    default:
+                        return;
+                }
+                Invalidate();
+            }
+        }
+
+        public void setSpecular(float specular) {
+            this.fSpecular = specular;
+            this.Invalidate();
+        }
+
+        public void setStep(float step) {
+            this.fStep = step;
+            this.Invalidate();
+        }
+
+        public void setThreshold(float threshold) {
+            this.fThreshold = threshold;
+            this.Invalidate();
+        }
+
+        /// <summary>
+        /// Expects 4096 RGBA float entries (16384 floats) and uploads them as a 1D texture.
+        /// </summary>
+        public unsafe void setTransferFunction(float* ptf) {
+            Module1.glBindTexture(3552U, this.nTransferTextureID);
+            Module1.glTexImage1D(3552U, 0, 6408, 4096, 0, 6408U, 5126U, ptf);
+            this.Invalidate();
+        }
+
+        /// <summary>
+        /// Fits an nWidth x nHeight image inside the 2D ortho view from OnPaint while keeping its
+        /// aspect ratio. For a 200x100 image in an 800x600 control: scale = min(2, 1.333) * 0.5 =
+        /// 0.667, giving half sizes 0.667 x 0.333.
+        /// </summary>
+        protected unsafe void _updateSliceScale(int nWidth, int nHeight) {
+            float height;
+            float width;
+            float value = (float)((double)(float)nWidth / (float)nHeight);
+            float scale = 0.5F;
+            if (nWidth > nHeight) {
+                if (base.Width > base.Height) {
+                    float controlAspect = (float)((double)(float)base.Width / (float)base.Height);
+                    scale = ((double)value < (double)controlAspect ? value : controlAspect) * 0.5F;
+                }
+                width = scale;
+                height = (float)((double)scale / (double)value);
+            } else {
+                if (base.Width < base.Height) {
+                    float controlAspect = (float)((double)(float)base.Width / (float)base.Height);
+                    scale = (float)(0.5 / ((double)value > (double)controlAspect ? value : controlAspect));
+                }
+                width = (float)((double)scale * (double)value);
+                height = scale;
+            }
+            // Corners are written in order bottom-left, bottom-right, top-right, top-left to match
+            // a quad.
+            fvSliceVertexCoordinates[0] = fvSliceVertexCoordinates[6] = -width;
+            fvSliceVertexCoordinates[4] = fvSliceVertexCoordinates[2] = width;
+            fvSliceVertexCoordinates[1] = fvSliceVertexCoordinates[3] = -height;
+            fvSliceVertexCoordinates[7] = fvSliceVertexCoordinates[5] = height;
+        }
+
+        protected unsafe void updateSlice() {
+            VolumeData* pData = pVolumeData;
+            if (pData != null) {
+                uint w,h,d;
+                switch (renderMode) {
+                    case RenderMode.XY2D:
+                    case RenderMode.XY:
+                        h = (uint)*(int*)((nint)pData + 4);
+                        d = (uint)*(int*)((nint)pData);
+                        w = d * h;
+                        this._updateSliceScale((int)d, (int)h);
+                        break;
+                    case RenderMode.XZ2D:
+                    case RenderMode.XZ:
+                        h = (uint)*(int*)((nint)pData + 8);
+                        d = (uint)*(int*)((nint)pData);
+                        w = h * d;
+                        this._updateSliceScale((int)d, (int)h);
+                        break;
+                    case RenderMode.YZ2D:
+                    case RenderMode.YZ:
+                        h = (uint)*(int*)((nint)pData + 8);
+                        d = (uint)*(int*)((nint)pData + 4);
+                        w = h * d;
+                        this._updateSliceScale((int)d, (int)h);
+                        break;
+                    default:
+                        return;
+                }
+                // 2D modes copy the slice on the CPU into a 16-bit buffer of w pixels.
+                if ((this.renderMode & RenderMode.XY2D) != RenderMode.Free) {
+                    if (this.pSlice != null) {
+                        Module1.FreeMemory((void*)this.pSlice);
+                    }
+                    // Two bytes per pixel. If doubling would overflow 32 bits, the request becomes
+                    // UInt32.MaxValue so that it fails rather than wrapping to a small buffer.
+                    uint num = (w <= (uint)Int32.MaxValue) ? (w << 1) : UInt32.MaxValue;
+                    this.pSlice = (ushort*)Module1.AllocateMemory(num);
+                    // 2D texture coordinates cover the whole slice texture, 0..1 on both axes.
+                    this.fvSliceTextureCoordinates[0] = this.fvSliceTextureCoordinates[6] = 0f;
+                    this.fvSliceTextureCoordinates[2] = this.fvSliceTextureCoordinates[4] = 1f;
+                    this.fvSliceTextureCoordinates[1] = this.fvSliceTextureCoordinates[3] = 0f;
+                    this.fvSliceTextureCoordinates[5] = this.fvSliceTextureCoordinates[7] = 1f;
+                    switch (renderMode) {
+                        case RenderMode.XY2D:
+                            this._updateSliceTextureXY();
+                            break;
+                        case RenderMode.XZ2D:
+                            this._updateSliceTextureXZ();
+                            break;
+                        case RenderMode.YZ2D:
+                            this._updateSliceTextureYZ();
+                            break;
+                    }
+                    return;
+                }
+                // 3D modes set only the two in-plane coordinates; the third is the slice depth
+                // written by setSlice.
+                switch (renderMode) {
+                    case RenderMode.XY:
+                        fvSliceTextureCoordinates[0] = 
+                            fvSliceTextureCoordinates[9] = 0f;
+                        fvSliceTextureCoordinates[3] =
+                            fvSliceTextureCoordinates[6] = 1f;
+                        fvSliceTextureCoordinates[1] = 
+                            fvSliceTextureCoordinates[4] = 0f;
+                        fvSliceTextureCoordinates[7] = 
+                            fvSliceTextureCoordinates[10] = 1f;
+                        return;
+                    case RenderMode.XZ:
+                        fvSliceTextureCoordinates[0] = 
+                            fvSliceTextureCoordinates[9] = 0f;
+                        fvSliceTextureCoordinates[3] = 
+                            fvSliceTextureCoordinates[6] = 1f;
+                        fvSliceTextureCoordinates[2] = 
+                            fvSliceTextureCoordinates[5] = 0f;
+                        fvSliceTextureCoordinates[8] = 
+                            fvSliceTextureCoordinates[11] = 1f;
+                        return;
+                    case RenderMode.YZ:
+                        fvSliceTextureCoordinates[1] = 
+                            fvSliceTextureCoordinates[10] = 0f;
+                        fvSliceTextureCoordinates[4] = 
+                            fvSliceTextureCoordinates[7] = 1f;
+                        fvSliceTextureCoordinates[2] = 
+                            fvSliceTextureCoordinates[5] = 0f;
+                        fvSliceTextureCoordinates[8] = 
+                            fvSliceTextureCoordinates[11] = 1f;
+                        return;
+                    default:
+                        return;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Needs pVolumeData to be non-null because it reads the extents without a check.
+        /// </summary>
+        protected unsafe void renderCube() {
+            VolumeData* pData = pVolumeData;
+            float x = *(int*)pData;
+            float y = *(int*)((nint)pData + 4);
+            float z = *(int*)((nint)pData + 8);
+            float max, x1, y1, z1;
+            if (x > y) {
+                float val;
+                if (x > z) val = x;
+                else val = z;
+                max = val;
+            } else {
+                float val;
+                if (y > z) val = y;
+                else val = z;
+                max = val;
+            }
+            // The longest side spans -0.5..0.5. For 256x128x64: x = 0.5, y = 0.25, z = 0.125.
+            max *= 2;
+            x = (float)(x / max);
+            y = (float)(y / max);
+            z = (float)(z / max);
+            // Six quads (GL_QUADS). Each corner's colour is its position mapped to 0..1, so (+x,
+            // +y, +z) is white and (-x, -y, -z) is black.
+            Module1.glBegin(7);
+            Module1.glColor3f(1F, 0F, 0F);
+            Module1.glVertex3f(x, y1 = -y, z1 = -z);
+            Module1.glColor3f(1F, 1F, 0F);
+            Module1.glVertex3f(x,  y, z1);
+            Module1.glColor3f(1F, 1F, 1F);
+            Module1.glVertex3f(x,  y, z);
+            Module1.glColor3f(1F, 0F, 1F);
+            Module1.glVertex3f(x, y1, z);
+            Module1.glColor3f(1F, 0F, 0F);
+            Module1.glVertex3f(x, y1, z1);
+            Module1.glColor3f(0F, 0F, 0F);
+            Module1.glVertex3f(x1 = -x, y1, z1);
+            Module1.glColor3f(0F, 1F, 0F);
+            Module1.glVertex3f(x1,  y, z1);
+            Module1.glColor3f(1F, 1F, 0F);
+            Module1.glVertex3f(x,  y, z1);
+            Module1.glColor3f(1F, 0F, 0F);
+            Module1.glVertex3f(x, y1, z1);
+            Module1.glColor3f(1F, 0F, 1F);
+            Module1.glVertex3f(x, y1, z);
+            Module1.glColor3f(0F, 0F, 1F);
+            Module1.glVertex3f(x1, y1, z);
+            Module1.glColor3f(0F, 0F, 0F);
+            Module1.glVertex3f(x1, y1, z1);
+            Module1.glColor3f(0F, 1F, 1F);
+            Module1.glVertex3f(x1,  y, z);
+            Module1.glColor3f(0F, 0F, 1F);
+            Module1.glVertex3f(x1, y1, z);
+            Module1.glColor3f(1F, 0F, 1F);
+            Module1.glVertex3f(x, y1, z);
+            Module1.glColor3f(1F, 1F, 1F);
+            Module1.glVertex3f(x,  y, z);
+            Module1.glColor3f(0F, 1F, 1F);
+            Module1.glVertex3f(x1,  y, z);
+            Module1.glColor3f(0F, 1F, 0F);
+            Module1.glVertex3f(x1,  y, z1);
+            Module1.glColor3f(0F, 0F, 0F);
+            Module1.glVertex3f(x1, y1, z1);
+            Module1.glColor3f(0F, 0F, 1F);
+            Module1.glVertex3f(x1, y1, z);
+            Module1.glColor3f(0F, 1F, 1F);
+            Module1.glVertex3f(x1,  y, z);
+            Module1.glColor3f(1F, 1F, 1F);
+            Module1.glVertex3f(x,  y, z);
+            Module1.glColor3f(1F, 1F, 0F);
+            Module1.glVertex3f(x,  y, z1);
+            Module1.glColor3f(0F, 1F, 0F);
+            Module1.glVertex3f(x1,  y, z1);
+            Module1.glEnd();
+        }
+
+        protected override void OnMouseDown(MouseEventArgs e) {
+            base.Cursor = Cursors.SizeAll;
+            // Screen coordinates are stored, the same space that Control.MousePosition reports
+            // during a drag.
+            this.ptMouse = Control.MousePosition;
+        }
+
+        protected override void OnMouseUp(MouseEventArgs e) {
+            base.Cursor = Cursors.Default;
+        }
+
+        /// <summary>
+        /// base.OnResize runs first so the viewport matches the new size before the slice quad and
+        /// framebuffers are rebuilt.
+        /// </summary>
+        protected override unsafe void OnResize(EventArgs e) {
+            base.OnResize(e);
+            VolumeData* pData = this.pVolumeData;
+            if (pData != (VolumeData*)0) {
+                switch (this.renderMode) {
+                    case RenderMode.Free:
+                        this.updateFrameBufferObjects();
+                        break;
+                    case RenderMode.XY2D:
+                    case RenderMode.XY:
+                        this._updateSliceScale(*(int*)pData, *(int*)((nint)pData + 4));
+                        break;
+                    case RenderMode.XZ2D:
+                    case RenderMode.XZ:
+                        this._updateSliceScale(*(int*)pData, *(int*)((nint)pData + 8));
+                        break;
+                    case RenderMode.YZ2D:
+                    case RenderMode.YZ:
+                        this._updateSliceScale(*(int*)((nint)pData + 4), *(int*)((nint)pData + 8));
+                        break;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Volume and GL objects are released before the base class deletes the render context;
+        /// base.Dispose still runs if that throws.
+        /// </summary>
+        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing) {
+            if (disposing) {
+                try {
+                    this.ReleaseResources();
+                } finally {
+                    base.Dispose(true);
+                }
+            } else {
+                base.Dispose(false);
+            }
+        }
+    }
+}
