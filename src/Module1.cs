@@ -2,77 +2,77 @@ using System.Runtime.InteropServices;
 
 partial class Module1
 {
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [DllImport(@"kernel32.dll", EntryPoint = @"Sleep", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
       global::System.Security.SuppressUnmanagedCodeSecurity]
     public static extern void Sleep(uint p0);
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [DllImport(@"opengl32.dll", EntryPoint = @"glViewport", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
       global::System.Security.SuppressUnmanagedCodeSecurity]
     public static extern void glViewport(int p0, int p1, int p2, int p3);
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [DllImport(@"gdi32.dll", EntryPoint = @"SwapBuffers", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
       global::System.Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int SwapBuffers(HDC__* p0);
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [DllImport(@"glu32.dll", EntryPoint = @"gluOrtho2D", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
       global::System.Security.SuppressUnmanagedCodeSecurity]
     public static extern void gluOrtho2D(double p0, double p1, double p2, double p3);
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [DllImport(@"glu32.dll", EntryPoint = @"gluPerspective", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
       global::System.Security.SuppressUnmanagedCodeSecurity]
     public static extern void gluPerspective(double p0, double p1, double p2, double p3);
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [DllImport(@"opengl32.dll", EntryPoint = @"glLoadIdentity", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
       global::System.Security.SuppressUnmanagedCodeSecurity]
     public static extern void glLoadIdentity();
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [DllImport(@"opengl32.dll", EntryPoint = @"glMatrixMode", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
       global::System.Security.SuppressUnmanagedCodeSecurity]
     public static extern void glMatrixMode(uint p0);
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [DllImport(@"opengl32.dll", EntryPoint = @"glClear", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
       global::System.Security.SuppressUnmanagedCodeSecurity]
     public static extern void glClear(uint p0);
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [DllImport(@"opengl32.dll", EntryPoint = @"glBlendFunc", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
       global::System.Security.SuppressUnmanagedCodeSecurity]
     public static extern void glBlendFunc(uint p0, uint p1);
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [DllImport(@"opengl32.dll", EntryPoint = @"glEnable", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
       global::System.Security.SuppressUnmanagedCodeSecurity]
     public static extern void glEnable(uint p0);
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport(@"glew32.dll", EntryPoint = @"glewIsSupported", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
@@ -81,63 +81,63 @@ partial class Module1
         sbyte* p0
     );
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport(@"glew32.dll", EntryPoint = @"glewInit", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
       global::System.Security.SuppressUnmanagedCodeSecurity]
     public static extern uint glewInit();
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [DllImport(@"opengl32.dll", EntryPoint = @"wglMakeCurrent", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
       global::System.Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int wglMakeCurrent(HDC__* p0, HGLRC__* p1);
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [DllImport(@"gdi32.dll", EntryPoint = @"SetPixelFormat", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
       global::System.Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int SetPixelFormat(HDC__* p0, int p1, tagPIXELFORMATDESCRIPTOR* p2);
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [DllImport(@"gdi32.dll", EntryPoint = @"ChoosePixelFormat", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
       global::System.Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int ChoosePixelFormat(HDC__* p0, tagPIXELFORMATDESCRIPTOR* p1);
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [DllImport(@"opengl32.dll", EntryPoint = @"wglCreateContext", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
       global::System.Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe HGLRC__* wglCreateContext(HDC__* p0);
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [DllImport(@"kernel32.dll", EntryPoint = @"GetLastError", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
       global::System.Security.SuppressUnmanagedCodeSecurity]
     public static extern uint GetLastError();
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [DllImport(@"user32.dll", EntryPoint = @"GetDC", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
       global::System.Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe HDC__* GetDC(HWND__* p0);
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [DllImport(@"opengl32.dll", EntryPoint = @"wglDeleteContext", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
       global::System.Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe int wglDeleteContext(HGLRC__* p0);
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.ThisCall, SetLastError = true)]
+    [DllImport(@"msvcp100.dll", EntryPoint = @"??4?$basic_string@DU?$char_traits@D@std@@V?$allocator@D@2@@std@@QAEAAV01@ABV01@@Z", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.ThisCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
@@ -147,7 +147,7 @@ partial class Module1
       , std.NativeString* p1
     );
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.ThisCall, SetLastError = true)]
+    [DllImport(@"msvcp100.dll", EntryPoint = @"??4?$basic_string@DU?$char_traits@D@std@@V?$allocator@D@2@@std@@QAEAAV01@PBD@Z", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.ThisCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
@@ -157,28 +157,28 @@ partial class Module1
       , sbyte* p1
     );
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.ThisCall, SetLastError = true)]
+    [DllImport(@"msvcp100.dll", EntryPoint = @"??1?$basic_string@DU?$char_traits@D@std@@V?$allocator@D@2@@std@@QAE@XZ", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.ThisCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
       global::System.Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void DestroyString(std.NativeString* p0);
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.ThisCall, SetLastError = true)]
+    [DllImport(@"msvcp100.dll", EntryPoint = @"?c_str@?$basic_string@DU?$char_traits@D@std@@V?$allocator@D@2@@std@@QBEPBDXZ", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.ThisCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
       global::System.Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe sbyte* GetStringChars(std.NativeString* p0);
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.ThisCall, SetLastError = true)]
+    [DllImport(@"msvcp100.dll", EntryPoint = @"?c_str@?$basic_string@_WU?$char_traits@_W@std@@V?$allocator@_W@2@@std@@QBEPB_WXZ", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.ThisCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
       global::System.Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe char* GetWideStringChars(std.NativeWideString* p0);
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.ThisCall, SetLastError = true)]
+    [DllImport(@"msvcp100.dll", EntryPoint = @"??4NativeAssignable@std@@QAEAAU01@ABU01@@Z", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.ThisCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
@@ -188,14 +188,14 @@ partial class Module1
       , std.NativeAssignable* p1
     );
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.ThisCall, SetLastError = true)]
+    [DllImport(@"msvcp100.dll", EntryPoint = @"??1?$basic_string@_WU?$char_traits@_W@std@@V?$allocator@_W@2@@std@@QAE@XZ", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.ThisCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
       global::System.Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void DestroyWideString(std.NativeWideString* p0);
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.ThisCall, SetLastError = true)]
+    [DllImport(@"msvcp100.dll", EntryPoint = @"??4NativeMovable@std@@QAEAAU01@$$QAU01@@Z", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.ThisCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
@@ -205,7 +205,7 @@ partial class Module1
       , std.NativeMovable* p1
     );
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.ThisCall, SetLastError = true)]
+    [DllImport(@"msvcp100.dll", EntryPoint = @"??4?$basic_string@_WU?$char_traits@_W@std@@V?$allocator@_W@2@@std@@QAEAAV01@ABV01@@Z", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.ThisCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
@@ -215,14 +215,14 @@ partial class Module1
       , std.NativeWideString* p1
     );
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.ThisCall, SetLastError = true)]
+    [DllImport(@"msvcr100.dll", EntryPoint = @"?what@exception@std@@UBEPBDXZ", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.ThisCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
       global::System.Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe sbyte* GetExceptionMessage(std.exception* p0);
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport(@"msvcp100.dll", EntryPoint = @"??$?M_WU?$char_traits@_W@std@@V?$allocator@_W@1@@std@@YA_NABV?$basic_string@_WU?$char_traits@_W@std@@V?$allocator@_W@2@@0@0@Z", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
@@ -233,7 +233,7 @@ partial class Module1
       , std.NativeWideString* p1
     );
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [DllImport(@"kernel32.dll", EntryPoint = @"ReadFile", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
@@ -246,7 +246,7 @@ partial class Module1
       , _OVERLAPPED* p4
     );
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [DllImport(@"kernel32.dll", EntryPoint = @"GetFileSize", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
@@ -256,7 +256,7 @@ partial class Module1
       , uint* p1
     );
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [DllImport(@"kernel32.dll", EntryPoint = @"CreateFileW", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
@@ -271,21 +271,21 @@ partial class Module1
       , void* p6
     );
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport(@"msvcr100.dll", EntryPoint = @"_invalid_parameter_noinfo", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
       global::System.Security.SuppressUnmanagedCodeSecurity]
     public static extern void _invalid_parameter_noinfo();
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.ThisCall, SetLastError = true)]
+    [DllImport(@"msvcr100.dll", EntryPoint = @"??0exception@std@@QAE@ABV01@@Z", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.ThisCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
       global::System.Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe std.exception* ConstructException(std.exception* p0, std.exception* p1);
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [DllImport(@"msvcr100.dll", EntryPoint = @"_CxxThrowException", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
@@ -295,56 +295,56 @@ partial class Module1
       , _s__ThrowInfo* p1
     );
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.ThisCall, SetLastError = true)]
+    [DllImport(@"msvcr100.dll", EntryPoint = @"??0exception@std@@QAE@XZ", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.ThisCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
       global::System.Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe std.exception* ConstructException(std.exception* p0);
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.ThisCall, SetLastError = true)]
+    [DllImport(@"msvcr100.dll", EntryPoint = @"??1exception@std@@UAE@XZ", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.ThisCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
       global::System.Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void DestroyException(std.exception* p0);
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport(@"msvcr100.dll", EntryPoint = @"free", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
       global::System.Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void FreeMemory(void* p0);
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport(@"msvcr100.dll", EntryPoint = @"??3@YAXPAX@Z", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
       global::System.Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void delete(void* p0);
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport(@"msvcr100.dll", EntryPoint = @"malloc", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
       global::System.Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void* AllocateMemory(uint p0);
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport(@"msvcr100.dll", EntryPoint = @"??2@YAPAXI@Z", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
       global::System.Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void* NewObject(uint p0);
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport(@"msvcr100.dll", EntryPoint = @"sqrt", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
       global::System.Security.SuppressUnmanagedCodeSecurity]
     public static extern double SquareRoot(double p0);
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.ThisCall, SetLastError = true)]
+    [DllImport(@"msvcp100.dll", EntryPoint = @"??4?$basic_string@_WU?$char_traits@_W@std@@V?$allocator@_W@2@@std@@QAEAAV01@PB_W@Z", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.ThisCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
@@ -354,28 +354,28 @@ partial class Module1
       , char* p1
     );
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [DllImport(@"opengl32.dll", EntryPoint = @"glVertex2f", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
       global::System.Security.SuppressUnmanagedCodeSecurity]
     public static extern void glVertex2f(float p0, float p1);
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [DllImport(@"opengl32.dll", EntryPoint = @"glTexCoord2f", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
       global::System.Security.SuppressUnmanagedCodeSecurity]
     public static extern void glTexCoord2f(float p0, float p1);
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [DllImport(@"opengl32.dll", EntryPoint = @"glLightf", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
       global::System.Security.SuppressUnmanagedCodeSecurity]
     public static extern void glLightf(uint p0, uint p1, float p2);
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [DllImport(@"opengl32.dll", EntryPoint = @"glLightfv", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
@@ -386,91 +386,91 @@ partial class Module1
       , float* p2
     );
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [DllImport(@"opengl32.dll", EntryPoint = @"glTexCoord3fv", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
       global::System.Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void glTexCoord3fv(float* p0);
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [DllImport(@"opengl32.dll", EntryPoint = @"glVertex2fv", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
       global::System.Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void glVertex2fv(float* p0);
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [DllImport(@"opengl32.dll", EntryPoint = @"glTexCoord2fv", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
       global::System.Security.SuppressUnmanagedCodeSecurity]
     public static extern unsafe void glTexCoord2fv(float* p0);
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [DllImport(@"opengl32.dll", EntryPoint = @"glDisable", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
       global::System.Security.SuppressUnmanagedCodeSecurity]
     public static extern void glDisable(uint p0);
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [DllImport(@"opengl32.dll", EntryPoint = @"glCullFace", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
       global::System.Security.SuppressUnmanagedCodeSecurity]
     public static extern void glCullFace(uint p0);
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [DllImport(@"opengl32.dll", EntryPoint = @"glRotatef", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
       global::System.Security.SuppressUnmanagedCodeSecurity]
     public static extern void glRotatef(float p0, float p1, float p2, float p3);
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [DllImport(@"opengl32.dll", EntryPoint = @"glTranslatef", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
       global::System.Security.SuppressUnmanagedCodeSecurity]
     public static extern void glTranslatef(float p0, float p1, float p2);
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [DllImport(@"opengl32.dll", EntryPoint = @"glEnd", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
       global::System.Security.SuppressUnmanagedCodeSecurity]
     public static extern void glEnd();
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [DllImport(@"opengl32.dll", EntryPoint = @"glVertex3f", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
       global::System.Security.SuppressUnmanagedCodeSecurity]
     public static extern void glVertex3f(float p0, float p1, float p2);
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [DllImport(@"opengl32.dll", EntryPoint = @"glColor3f", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
       global::System.Security.SuppressUnmanagedCodeSecurity]
     public static extern void glColor3f(float p0, float p1, float p2);
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [DllImport(@"opengl32.dll", EntryPoint = @"glBegin", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
       global::System.Security.SuppressUnmanagedCodeSecurity]
     public static extern void glBegin(uint p0);
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [DllImport(@"opengl32.dll", EntryPoint = @"glTexParameteri", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
       global::System.Security.SuppressUnmanagedCodeSecurity]
     public static extern void glTexParameteri(uint p0, uint p1, int p2);
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [DllImport(@"opengl32.dll", EntryPoint = @"glGenTextures", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
@@ -480,14 +480,14 @@ partial class Module1
       , uint* p1
     );
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [DllImport(@"opengl32.dll", EntryPoint = @"glClearColor", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
       global::System.Security.SuppressUnmanagedCodeSecurity]
     public static extern void glClearColor(float p0, float p1, float p2, float p3);
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [DllImport(@"opengl32.dll", EntryPoint = @"glTexImage2D", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
@@ -504,7 +504,7 @@ partial class Module1
       , void* p8
     );
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [DllImport(@"opengl32.dll", EntryPoint = @"glTexImage1D", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
@@ -520,14 +520,14 @@ partial class Module1
       , void* p7
     );
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [DllImport(@"opengl32.dll", EntryPoint = @"glBindTexture", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
       global::System.Security.SuppressUnmanagedCodeSecurity]
     public static extern void glBindTexture(uint p0, uint p1);
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [DllImport(@"opengl32.dll", EntryPoint = @"glDeleteTextures", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
@@ -537,28 +537,28 @@ partial class Module1
       , uint* p1
     );
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport(@"msvcr100.dll", EntryPoint = @"sin", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
       global::System.Security.SuppressUnmanagedCodeSecurity]
     public static extern double SineDouble(double p0);
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport(@"msvcr100.dll", EntryPoint = @"cos", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
       global::System.Security.SuppressUnmanagedCodeSecurity]
     public static extern double CosineDouble(double p0);
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport(@"msvcr100.dll", EntryPoint = @"acos", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
       global::System.Security.SuppressUnmanagedCodeSecurity]
     public static extern double ArcCosineDouble(double p0);
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.ThisCall, SetLastError = true)]
+    [DllImport(@"msvcr100.dll", EntryPoint = @"??0exception@std@@QAE@ABQBD@Z", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.ThisCall, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
@@ -568,12 +568,182 @@ partial class Module1
       , sbyte** p1
     );
 
-    [DllImport(@"", EntryPoint = @"", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl, SetLastError = true)]
+    [DllImport(@"msvcr100.dll", EntryPoint = @"log", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl, SetLastError = true)]
     [
       global::System.Runtime.CompilerServices.MethodImpl(
           global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
       global::System.Security.SuppressUnmanagedCodeSecurity]
     public static extern double NaturalLogDouble(double p0);
+
+    // OpenGL 1.2 to 2.0 and framebuffer-object entry points that glewInit makes sure of.
+
+    [DllImport(@"opengl32.dll", EntryPoint = @"glPixelStorei", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [
+      global::System.Runtime.CompilerServices.MethodImpl(
+          global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
+      global::System.Security.SuppressUnmanagedCodeSecurity]
+    public static extern void glPixelStorei(uint p0, int p1);
+
+    [DllImport(@"opengl32.dll", EntryPoint = @"glTexImage3D", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [
+      global::System.Runtime.CompilerServices.MethodImpl(
+          global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
+      global::System.Security.SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void glTexImage3D(uint p0, int p1, int p2, int p3, int p4, int p5, int p6, uint p7, uint p8, void* p9);
+
+    [DllImport(@"opengl32.dll", EntryPoint = @"glActiveTexture", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [
+      global::System.Runtime.CompilerServices.MethodImpl(
+          global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
+      global::System.Security.SuppressUnmanagedCodeSecurity]
+    public static extern void glActiveTexture(uint p0);
+
+    [DllImport(@"opengl32.dll", EntryPoint = @"glCreateShader", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [
+      global::System.Runtime.CompilerServices.MethodImpl(
+          global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
+      global::System.Security.SuppressUnmanagedCodeSecurity]
+    public static extern uint glCreateShader(uint p0);
+
+    [DllImport(@"opengl32.dll", EntryPoint = @"glShaderSource", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [
+      global::System.Runtime.CompilerServices.MethodImpl(
+          global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
+      global::System.Security.SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void glShaderSource(uint p0, int p1, sbyte** p2, int* p3);
+
+    [DllImport(@"opengl32.dll", EntryPoint = @"glCompileShader", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [
+      global::System.Runtime.CompilerServices.MethodImpl(
+          global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
+      global::System.Security.SuppressUnmanagedCodeSecurity]
+    public static extern void glCompileShader(uint p0);
+
+    [DllImport(@"opengl32.dll", EntryPoint = @"glGetShaderiv", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [
+      global::System.Runtime.CompilerServices.MethodImpl(
+          global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
+      global::System.Security.SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void glGetShaderiv(uint p0, uint p1, int* p2);
+
+    [DllImport(@"opengl32.dll", EntryPoint = @"glGetShaderInfoLog", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [
+      global::System.Runtime.CompilerServices.MethodImpl(
+          global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
+      global::System.Security.SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void glGetShaderInfoLog(uint p0, int p1, int* p2, sbyte* p3);
+
+    [DllImport(@"opengl32.dll", EntryPoint = @"glCreateProgram", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [
+      global::System.Runtime.CompilerServices.MethodImpl(
+          global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
+      global::System.Security.SuppressUnmanagedCodeSecurity]
+    public static extern uint glCreateProgram();
+
+    [DllImport(@"opengl32.dll", EntryPoint = @"glAttachShader", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [
+      global::System.Runtime.CompilerServices.MethodImpl(
+          global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
+      global::System.Security.SuppressUnmanagedCodeSecurity]
+    public static extern void glAttachShader(uint p0, uint p1);
+
+    [DllImport(@"opengl32.dll", EntryPoint = @"glLinkProgram", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [
+      global::System.Runtime.CompilerServices.MethodImpl(
+          global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
+      global::System.Security.SuppressUnmanagedCodeSecurity]
+    public static extern void glLinkProgram(uint p0);
+
+    [DllImport(@"opengl32.dll", EntryPoint = @"glGetProgramiv", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [
+      global::System.Runtime.CompilerServices.MethodImpl(
+          global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
+      global::System.Security.SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void glGetProgramiv(uint p0, uint p1, int* p2);
+
+    [DllImport(@"opengl32.dll", EntryPoint = @"glGetProgramInfoLog", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [
+      global::System.Runtime.CompilerServices.MethodImpl(
+          global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
+      global::System.Security.SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void glGetProgramInfoLog(uint p0, int p1, int* p2, sbyte* p3);
+
+    [DllImport(@"opengl32.dll", EntryPoint = @"glUseProgram", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [
+      global::System.Runtime.CompilerServices.MethodImpl(
+          global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
+      global::System.Security.SuppressUnmanagedCodeSecurity]
+    public static extern void glUseProgram(uint p0);
+
+    [DllImport(@"opengl32.dll", EntryPoint = @"glDeleteShader", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [
+      global::System.Runtime.CompilerServices.MethodImpl(
+          global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
+      global::System.Security.SuppressUnmanagedCodeSecurity]
+    public static extern void glDeleteShader(uint p0);
+
+    [DllImport(@"opengl32.dll", EntryPoint = @"glDeleteProgram", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [
+      global::System.Runtime.CompilerServices.MethodImpl(
+          global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
+      global::System.Security.SuppressUnmanagedCodeSecurity]
+    public static extern void glDeleteProgram(uint p0);
+
+    [DllImport(@"opengl32.dll", EntryPoint = @"glGetUniformLocation", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [
+      global::System.Runtime.CompilerServices.MethodImpl(
+          global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
+      global::System.Security.SuppressUnmanagedCodeSecurity]
+    public static extern int glGetUniformLocation(uint p0, string p1);
+
+    [DllImport(@"opengl32.dll", EntryPoint = @"glUniform1i", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [
+      global::System.Runtime.CompilerServices.MethodImpl(
+          global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
+      global::System.Security.SuppressUnmanagedCodeSecurity]
+    public static extern void glUniform1i(int p0, int p1);
+
+    [DllImport(@"opengl32.dll", EntryPoint = @"glUniform1f", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [
+      global::System.Runtime.CompilerServices.MethodImpl(
+          global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
+      global::System.Security.SuppressUnmanagedCodeSecurity]
+    public static extern void glUniform1f(int p0, float p1);
+
+    [DllImport(@"opengl32.dll", EntryPoint = @"glUniform3fv", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [
+      global::System.Runtime.CompilerServices.MethodImpl(
+          global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
+      global::System.Security.SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void glUniform3fv(int p0, int p1, float* p2);
+
+    [DllImport(@"opengl32.dll", EntryPoint = @"glGenFramebuffers", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [
+      global::System.Runtime.CompilerServices.MethodImpl(
+          global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
+      global::System.Security.SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void glGenFramebuffers(int p0, uint* p1);
+
+    [DllImport(@"opengl32.dll", EntryPoint = @"glBindFramebuffer", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [
+      global::System.Runtime.CompilerServices.MethodImpl(
+          global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
+      global::System.Security.SuppressUnmanagedCodeSecurity]
+    public static extern void glBindFramebuffer(uint p0, uint p1);
+
+    [DllImport(@"opengl32.dll", EntryPoint = @"glFramebufferTexture2D", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [
+      global::System.Runtime.CompilerServices.MethodImpl(
+          global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
+      global::System.Security.SuppressUnmanagedCodeSecurity]
+    public static extern void glFramebufferTexture2D(uint p0, uint p1, uint p2, uint p3, int p4);
+
+    [DllImport(@"opengl32.dll", EntryPoint = @"glDeleteFramebuffers", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall, SetLastError = true)]
+    [
+      global::System.Runtime.CompilerServices.MethodImpl(
+          global::System.Runtime.CompilerServices.MethodImplOptions.Unmanaged),
+      global::System.Security.SuppressUnmanagedCodeSecurity]
+    public static extern unsafe void glDeleteFramebuffers(int p0, uint* p1);
 
     /// <summary>
     /// Clamps to [0, 1]. NaN fails both comparisons and becomes 0.
@@ -655,7 +825,7 @@ partial class Module1
     /// <summary>
     /// Lays out the volume header by byte offset. The layout is: sizes at 0..8; ceil-log2 exponents
     /// at 12..14; the seven non-zero corner offsets at 16..32; the last index per axis as floats at
-    /// 36..44; then the source, resampled and gradient buffers at 48, 52 and 56. Only the source
+    /// 36..44; then the source, resampled and gradient buffer pointers from 48. Only the source
     /// buffer is allocated here. The other two stay null until BuildGradientVolume runs.
     /// </summary>
     internal unsafe static VolVis.VolumeData* InitVolumeData(VolVis.VolumeData* volume, ushort _sizeX, ushort _sizeY, ushort _sizeZ)
@@ -681,19 +851,19 @@ partial class Module1
         // clamped to uint.MaxValue rather than wrapping to a small size.
         uint voxelCount = (uint)_sizeX * _sizeY * _sizeZ;
         *(ushort**)(fields + 48) = (ushort*)NewObject(voxelCount <= 2147483647u ? voxelCount << 1 : uint.MaxValue);
-        *(ushort**)(fields + 52) = null;
-        *(ushort**)(fields + 56) = null;
+        volume->nTexId2 = null;
+        volume->nTexFBO = null;
         return volume;
     }
 
     /// <summary>
-    /// Deletes the source, resampled and gradient buffers at offsets 48, 52 and 56 and skips any
+    /// Deletes the source, resampled and gradient buffers from offset 48 and skips any
     /// that are null. The header itself is not released here.
     /// </summary>
     internal unsafe static void FreeVolumeData(VolVis.VolumeData* volume)
     {
         byte* fields = (byte*)volume;
-        for (int offset = 48; offset <= 56; offset += 4)
+        for (int offset = 48; offset <= 48 + 2 * sizeof(void*); offset += sizeof(void*))
         {
             void* buffer = *(void**)(fields + offset);
             if (buffer != null)
@@ -767,7 +937,8 @@ partial class Module1
     /// Resamples the volume onto a grid of 2^log2X × 2^log2Y × 2^log2Z points. It also writes four
     /// ushorts per point: a gradient direction encoded around 32767.5, and half the gradient
     /// length. InitVolumeData must have set the size, exponent and offset fields first. The two
-    /// buffers allocated here are owned through slots 52 and 56, and FreeVolumeData releases them.
+    /// buffers allocated here are owned through nTexId2 and nTexFBO, and FreeVolumeData releases
+    /// them.
     /// </summary>
     internal unsafe static void BuildGradientVolume(VolVis.VolumeData* volume)
     {
@@ -778,12 +949,12 @@ partial class Module1
         // This count is the resampled size, not the source size. For example, sizes 100×64×30 give
         // exponents 7, 6 and 5, so the grid is 128×64×32 = 262144 points.
         uint voxelCount = 1u << (log2X + log2Z + log2Y);
-        *(ushort**)(fields + 52) = (ushort*)NewObject(voxelCount <= 2147483647u ? voxelCount << 1 : uint.MaxValue);
+        volume->nTexId2 = (ushort*)NewObject(voxelCount <= 2147483647u ? voxelCount << 1 : uint.MaxValue);
         // Each point holds four components, so this buffer is four times the voxel count, and the
         // byte size is twice that again.
         uint gradientCount = voxelCount << 2;
         ushort* gradient = (ushort*)NewObject(gradientCount <= 2147483647u ? gradientCount << 1 : uint.MaxValue);
-        *(ushort**)(fields + 56) = gradient;
+        volume->nTexFBO = gradient;
 
         float maxX = *(float*)(fields + 36);
         float maxY = *(float*)(fields + 40);
@@ -800,7 +971,7 @@ partial class Module1
         int sizeZ = *(int*)(fields + 8);
         int sliceSize = *(int*)(fields + 20);
         ushort* data = *(ushort**)(fields + 48);
-        ushort* resampled = *(ushort**)(fields + 52);
+        ushort* resampled = volume->nTexId2;
 
         // The corner order here must match the weight slots filled in the inner loop. Slot 0 is +1
         // (x+1) and slot 1 is the base voxel, the same pairing SampleVolumeTrilinear uses.
@@ -903,12 +1074,12 @@ partial class Module1
     }
 
     /// <summary>
-    /// Returns the resampled grid at offset 52, not the source data at 48. It is null before
+    /// Returns the resampled grid, not the source data at 48. It is null before
     /// BuildGradientVolume runs.
     /// </summary>
     internal unsafe static ushort* GetVolumeDataPointer(VolVis.VolumeData* volume)
     {
-        return *(ushort**)((byte*)volume + 52);
+        return volume->nTexId2;
     }
 
     /// <summary>
@@ -916,7 +1087,7 @@ partial class Module1
     /// </summary>
     internal unsafe static ushort* GetGradientDataPointer(VolVis.VolumeData* volume)
     {
-        return *(ushort**)((byte*)volume + 56);
+        return volume->nTexFBO;
     }
 
     /// <summary>
@@ -946,6 +1117,67 @@ partial class Module1
     internal unsafe static uint GetProgramId(VolVis.ShaderProgram* program)
     {
         return *(uint*)program;
+    }
+
+    /// <summary>
+    /// Compiles the GLSL file that strSourceFile names, relative to the program's folder. When
+    /// compiling fails, the compiler's log is written to the error output.
+    /// </summary>
+    internal unsafe static uint CreateShader(uint nType, std.NativeWideString* strSourceFile)
+    {
+        string fileName = global::System.IO.Path.Combine(
+            global::System.AppDomain.CurrentDomain.BaseDirectory, new string(GetWideStringChars(strSourceFile)));
+        byte[] source = global::System.IO.File.ReadAllBytes(fileName);
+        uint shader = glCreateShader(nType);
+        int length = source.Length;
+        fixed (byte* text = source)
+        {
+            sbyte* chars = (sbyte*)text;
+            glShaderSource(shader, 1, &chars, &length);
+        }
+        glCompileShader(shader);
+        int status;
+        // GL_COMPILE_STATUS
+        glGetShaderiv(shader, 35713u, &status);
+        if (status == 0)
+        {
+            sbyte* log = stackalloc sbyte[4096];
+            glGetShaderInfoLog(shader, 4096, null, log);
+            global::System.Console.Error.WriteLine(fileName + ": " + new string(log));
+        }
+        return shader;
+    }
+
+    /// <summary>
+    /// Compiles the fragment shader into the program's second field and links it into a new
+    /// program, whose id goes to the first. False, with the linker's log written to the error
+    /// output, when linking fails.
+    /// </summary>
+    [return: global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)]
+    internal unsafe static bool BuildShaderProgram(VolVis.ShaderProgram* program, std.NativeWideString* strSourceFile)
+    {
+        InitFragmentShader(&program->fragmentShader, strSourceFile);
+        uint id = glCreateProgram();
+        *(uint*)program = id;
+        glAttachShader(id, program->fragmentShader.nShaderId);
+        glLinkProgram(id);
+        int status;
+        // GL_LINK_STATUS
+        glGetProgramiv(id, 35714u, &status);
+        if (status == 0)
+        {
+            sbyte* log = stackalloc sbyte[4096];
+            glGetProgramInfoLog(id, 4096, null, log);
+            global::System.Console.Error.WriteLine(new string(GetWideStringChars(strSourceFile)) + ": " + new string(log));
+            return false;
+        }
+        return true;
+    }
+
+    internal unsafe static void ReleaseShaderProgram(VolVis.ShaderProgram* program)
+    {
+        glDeleteProgram(*(uint*)program);
+        glDeleteShader(program->fragmentShader.nShaderId);
     }
 
     internal static float acosf(float _X)
@@ -1113,16 +1345,15 @@ partial class Module1
     }
 
     /// <summary>
-    /// After the three floats, the vector stores pointers at offsets 12..20 to its own components.
+    /// After the three floats, the vector stores pointers to its own components.
     /// Copying the struct by value leaves those pointers aimed at the source.
     /// </summary>
     internal unsafe static VolVis.Vector3* SetVector3(VolVis.Vector3* vector, float x, float y, float z)
     {
         float* components = (float*)vector;
-        byte* fields = (byte*)vector;
-        *(float**)(fields + 12) = components;
-        *(float**)(fields + 16) = components + 1;
-        *(float**)(fields + 20) = components + 2;
+        vector->px = components;
+        vector->py = components + 1;
+        vector->pz = components + 2;
         components[0] = x;
         components[1] = y;
         components[2] = z;
@@ -1132,6 +1363,23 @@ partial class Module1
     internal unsafe static float* GetVector3Pointer(VolVis.Vector3* vector)
     {
         return (float*)vector;
+    }
+
+    /// <summary>
+    /// Scales the three components to unit length. Like NormalizeQuaternion, a zero vector gives
+    /// non-finite components.
+    /// </summary>
+    internal unsafe static VolVis.Vector3* NormalizeVector(VolVis.Vector3* vector)
+    {
+        float* components = (float*)vector;
+        double x = components[0];
+        double y = components[1];
+        double z = components[2];
+        float inverse = (float)(1d / SquareRootFloat((float)(x * x + y * y + z * z)));
+        components[0] *= inverse;
+        components[1] *= inverse;
+        components[2] *= inverse;
+        return vector;
     }
 
     internal unsafe static VolVis.Quaternion* SetQuaternionComponents(VolVis.Quaternion* quaternion, float _w, float _x, float _y, float _z)
@@ -1279,6 +1527,127 @@ partial class Module1
     }
 
     /// <summary>
+    /// No control points, and a table of zeros.
+    /// </summary>
+    internal unsafe static VolVis.TransferFunction* ConstructTransferFunction(VolVis.TransferFunction* transfer)
+    {
+        std.NativeVector* points = (std.NativeVector*)transfer;
+        points->capacity = 0;
+        points->first = null;
+        points->last = null;
+        UpdateTransferFunction(transfer);
+        return transfer;
+    }
+
+    /// <summary>
+    /// The default function: from transparent black at density 0 to opaque white at 4095.
+    /// </summary>
+    internal unsafe static void InitializeTransferFunction(VolVis.TransferFunction* transfer)
+    {
+        VolVis.Colour colour;
+        AddTransferEntry(transfer, 0, SetColourRgba(&colour, 0f, 0f, 0f, 0f));
+        AddTransferEntry(transfer, 4095, SetColourRgba(&colour, 1f, 1f, 1f, 1f));
+        UpdateTransferFunction(transfer);
+    }
+
+    /// <summary>
+    /// Removes every control point and keeps the storage.
+    /// </summary>
+    internal unsafe static void ClearTransferFunction(VolVis.TransferFunction* transfer)
+    {
+        std.NativeVector* points = (std.NativeVector*)transfer;
+        points->last = points->first;
+        UpdateTransferFunction(transfer);
+    }
+
+    internal unsafe static void ReleaseNativeVector(std.NativeVector* vector)
+    {
+        if (vector->first != null)
+        {
+            FreeMemory(vector->first);
+        }
+        vector->capacity = 0;
+        vector->first = null;
+        vector->last = null;
+    }
+
+    /// <summary>
+    /// Sets the colour of the control point at density, adding the point in order when there is
+    /// none, and returns its index. The storage doubles when it is full.
+    /// </summary>
+    internal unsafe static int AddTransferEntry(VolVis.TransferFunction* transfer, int density, VolVis.Colour* colour)
+    {
+        std.NativeVector* points = (std.NativeVector*)transfer;
+        std.ColourMap.value_type* position = points->first;
+        while (position != points->last && position->first < density)
+        {
+            position++;
+        }
+        int index = (int)(position - points->first);
+        if (position == points->last || position->first != density)
+        {
+            int count = (int)(points->last - points->first);
+            if (count == points->capacity)
+            {
+                int capacity = count == 0 ? 4 : count * 2;
+                std.ColourMap.value_type* storage = (std.ColourMap.value_type*)AllocateMemory((uint)(capacity * sizeof(std.ColourMap.value_type)));
+                for (int i = 0; i < count; i++)
+                {
+                    storage[i] = points->first[i];
+                }
+                if (points->first != null)
+                {
+                    FreeMemory(points->first);
+                }
+                points->capacity = capacity;
+                points->first = storage;
+                points->last = storage + count;
+            }
+            position = points->first + index;
+            for (std.ColourMap.value_type* move = points->last; move != position; move--)
+            {
+                *move = move[-1];
+            }
+            points->last++;
+            position->first = density;
+        }
+        position->second = *colour;
+        return index;
+    }
+
+    /// <summary>
+    /// Rebuilds the 4096 RGBA entries: linear between neighbouring control points, the colour of
+    /// the first point below it and of the last point above it, and zero with no points.
+    /// </summary>
+    internal unsafe static void UpdateTransferFunction(VolVis.TransferFunction* transfer)
+    {
+        std.NativeVector* points = (std.NativeVector*)transfer;
+        float* rgba = GetTransferOpacityPointer(transfer);
+        std.ColourMap.value_type* next = points->first;
+        for (int density = 0; density < 4096; density++, rgba += 4)
+        {
+            while (next != points->last && next->first <= density)
+            {
+                next++;
+            }
+            if (points->first == points->last)
+            {
+                rgba[0] = rgba[1] = rgba[2] = rgba[3] = 0f;
+                continue;
+            }
+            VolVis.Colour* low = next == points->first ? &next->second : &next[-1].second;
+            VolVis.Colour* high = next == points->last ? low : &next->second;
+            float t = next == points->first || next == points->last
+                ? 0f
+                : (float)(density - next[-1].first) / (next->first - next[-1].first);
+            rgba[0] = GetColourRed(low) + (GetColourRed(high) - GetColourRed(low)) * t;
+            rgba[1] = GetColourGreen(low) + (GetColourGreen(high) - GetColourGreen(low)) * t;
+            rgba[2] = GetColourBlue(low) + (GetColourBlue(high) - GetColourBlue(low)) * t;
+            rgba[3] = GetColourAlpha(low) + (GetColourAlpha(high) - GetColourAlpha(low)) * t;
+        }
+    }
+
+    /// <summary>
     /// Windows Forms needs a single-threaded apartment on the UI thread. The visual-style settings
     /// must run before the first form is created.
     /// </summary>
@@ -1293,11 +1662,11 @@ partial class Module1
 
     /// <summary>
     /// The iterator stores the container pointer at offset 0 and the first position, copied from
-    /// the transfer's field at 4, at offset 4.
+    /// the transfer's field after the first pointer-sized one, after it.
     /// </summary>
     internal unsafe static std.ColourMap.iterator* GetTransferBeginIterator(VolVis.TransferFunction* transfer, std.ColourMap.iterator* result)
     {
-        *(int*)((byte*)result + 4) = *(int*)((byte*)transfer + 4);
+        *(void**)((byte*)result + sizeof(void*)) = *(void**)((byte*)transfer + sizeof(void*));
         *(void**)result = transfer;
         return result;
     }
@@ -1309,16 +1678,41 @@ partial class Module1
     }
 
     /// <summary>
-    /// The opacity value sits at byte offset 12, after the native vector header.
+    /// Points result at the control point nearest to key, if it lies within tolerance of it, and
+    /// at the end of the vector otherwise.
+    /// </summary>
+    internal unsafe static void FindNearestEntry(std.ColourMap.iterator* result, std.NativeVector* vector, int key, int tolerance)
+    {
+        result->container = vector;
+        result->ptr = vector->last;
+        int nearest = tolerance + 1;
+        for (std.ColourMap.value_type* position = vector->first; position != vector->last; position++)
+        {
+            int distance = global::System.Math.Abs(position->first - key);
+            if (distance < nearest)
+            {
+                nearest = distance;
+                result->ptr = position;
+            }
+        }
+    }
+
+    /// <summary>
+    /// The opacity value sits right after the native vector header.
     /// </summary>
     internal unsafe static float* GetTransferOpacityPointer(VolVis.TransferFunction* transfer)
     {
-        return (float*)((byte*)transfer + 12);
+        return (float*)((byte*)transfer + sizeof(std.NativeVector));
     }
 
     internal unsafe static std.ColourMap.const_iterator* AdvanceConstIterator(std.ColourMap.const_iterator* position)
     {
         IncrementConstIterator(position);
         return position;
+    }
+
+    internal unsafe static void IncrementConstIterator(std.ColourMap.const_iterator* position)
+    {
+        position->ptr++;
     }
 }

@@ -41,6 +41,28 @@ namespace VolVis {
         }
 
         /// <summary>
+        /// Makes the window's GL context: an RGBA, double-buffered pixel format with a depth
+        /// buffer, then a rendering context that is made current.
+        /// </summary>
+        protected override unsafe void OnHandleCreated(EventArgs e) {
+            base.OnHandleCreated(e);
+            tagPIXELFORMATDESCRIPTOR pfd = new tagPIXELFORMATDESCRIPTOR();
+            pfd.nSize = (ushort)sizeof(tagPIXELFORMATDESCRIPTOR);
+            pfd.nVersion = 1;
+            // PFD_DRAW_TO_WINDOW | PFD_SUPPORT_OPENGL | PFD_DOUBLEBUFFER, and PFD_TYPE_RGBA (0).
+            pfd.dwFlags = 4U | 32U | 1U;
+            pfd.cColorBits = 24;
+            pfd.cDepthBits = 16;
+            this.DeviceContext = Module1.GetDC((HWND__*)this.Handle.ToPointer());
+            int format = Module1.ChoosePixelFormat(this.DeviceContext, &pfd);
+            if (format == 0 || Module1.SetPixelFormat(this.DeviceContext, format, &pfd) == 0
+                || (this.RenderContext = Module1.wglCreateContext(this.DeviceContext)) == null
+                || Module1.wglMakeCurrent(this.DeviceContext, this.RenderContext) == 0) {
+                throw new InvalidOperationException("No OpenGL context for the window, error " + Module1.GetLastError());
+            }
+        }
+
+        /// <summary>
         /// The handle field is left as it is after deletion, so this must run at most once, from
         /// Dispose.
         /// </summary>

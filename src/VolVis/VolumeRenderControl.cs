@@ -102,9 +102,9 @@ namespace VolVis {
                 try {
                     if (rotation != null) {
                         *(float*)rotation = 1f;
-                        *(float*)((int)rotation + 4) = 0f;
-                        *(float*)((int)rotation + 8) = 0f;
-                        *(float*)((int)rotation + 12) = 0f;
+                        *(float*)((nint)rotation + 4) = 0f;
+                        *(float*)((nint)rotation + 8) = 0f;
+                        *(float*)((nint)rotation + 12) = 0f;
                         Quaternion* initializedRotation = (Quaternion*)rotation;
                         rotationCreated = true;
                         this.pqRotation = initializedRotation;
@@ -118,17 +118,16 @@ namespace VolVis {
                     }
                 }
                 Vector3* lightVector;
-                // 24 bytes: three floats, then three 32-bit pointers at +12, +16 and +20 to those
-                // floats. This layout assumes a 32-bit process.
-                Vector3* light = (Vector3*)Module1.NewObject(24U);
+                // Three floats, then a pointer to each of those floats.
+                Vector3* light = (Vector3*)Module1.NewObject((uint)sizeof(Vector3));
                 bool lightCreated = false;
                 try {
                     if (light != null) {
-                        *(int*)((int)light + 12) = (int)light;
-                        Vector3* lightY = (Vector3*)((int)light + 4);
-                        *(int*)((int)light + 16) = (int)lightY;
-                        Vector3* lightZ = (Vector3*)((int)light + 8);
-                        *(int*)((int)light + 20) = (int)lightZ;
+                        light->px = (float*)light;
+                        Vector3* lightY = (Vector3*)((nint)light + 4);
+                        light->py = (float*)lightY;
+                        Vector3* lightZ = (Vector3*)((nint)light + 8);
+                        light->pz = (float*)lightZ;
                         *(float*)light = 1f;
                         *(float*)lightY = -1f;
                         *(float*)lightZ = -1f;
@@ -195,11 +194,11 @@ namespace VolVis {
                 switch (this.renderMode) {
                     case RenderMode.XY2D:
                     case RenderMode.XY:
-                        result = (ushort)(*(int*)((int)pData + 8) * 4 - 2);
+                        result = (ushort)(*(int*)((nint)pData + 8) * 4 - 2);
                         break;
                     case RenderMode.XZ2D:
                     case RenderMode.XZ:
-                        result = (ushort)(*(int*)((int)pData + 4) * 4 - 2);
+                        result = (ushort)(*(int*)((nint)pData + 4) * 4 - 2);
                         break;
                     case RenderMode.YZ2D:
                     case RenderMode.YZ:

@@ -19,7 +19,7 @@ namespace VolVis
         public unsafe VolumeVisualisationForm()
         {
             // Creat empty transfer function
-            TransferFunction* tf = (TransferFunction*)Module1.NewObject(65548u);
+            TransferFunction* tf = (TransferFunction*)Module1.NewObject((uint)sizeof(TransferFunction));
             // The render control gets a pointer into this object's rgba array, so it has to exist
             // before the control is created below.
             pTransferFunction = (tf != null) ? Module1.ConstructTransferFunction(tf) : null;
@@ -70,7 +70,7 @@ namespace VolVis
                             // The vector storage inside the transfer function is released before
                             // the object itself is deleted, because deleting the object first
                             // would leave that storage unreachable.
-                            Module1.ReleaseNativeVector((NativeVector*)pTransferFunction);
+                            Module1.ReleaseNativeVector((std.NativeVector*)pTransferFunction);
                             Module1.delete(pTransferFunction);
                         }
                         if (pVolumeData != null)
@@ -78,9 +78,9 @@ namespace VolVis
                             VolumeData* v = pVolumeData; // local copy
                             // Each texture and FBO handle is deleted only when it is non-zero,
                             // since zero marks a resource that was never created.
-                            if (v->nTexId != 0) Module1.delete(v->nTexId);
-                            if (v->nTexId2 != 0) Module1.delete(v->nTexId2);
-                            if (v->nTexFBO != 0) Module1.delete(v->nTexFBO);
+                            if (v->nTexId != null) Module1.delete(v->nTexId);
+                            if (v->nTexId2 != null) Module1.delete(v->nTexId2);
+                            if (v->nTexFBO != null) Module1.delete(v->nTexFBO);
                             Module1.delete(v);
                         }
                     }
@@ -657,6 +657,69 @@ namespace VolVis
             Close();
         }
 
+        /// <summary>
+        /// Callback for File > Open Volume
+        /// </summary>
+        private void openToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            if (openVolumeDialog.ShowDialog(this) != DialogResult.OK)
+                return;
+
+            try
+            {
+                OpenVolume(openVolumeDialog.FileName);
+            }
+            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+            {
+                // the volume that is open stays as it was
+                MessageBox.Show(this, ex.Message, "Open Volume", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+        }
+
+        /// <summary>
+        /// Reads a volume file: three 16-bit sizes, then the 16-bit voxels, x fastest, then y,
+        /// then z. The volume that was open is closed only once the new one has been read.
+        /// </summary>
+        unsafe
+        internal void OpenVolume(string fileName)
+        {
+            ushort sizeX, sizeY, sizeZ;
+            byte[] voxels;
+            using (BinaryReader reader = new BinaryReader(File.OpenRead(fileName)))
+            {
+                sizeX = reader.ReadUInt16();
+                sizeY = reader.ReadUInt16();
+                sizeZ = reader.ReadUInt16();
+                // The sampler and the gradients blend two voxels along each axis.
+                if (sizeX < 2 || sizeY < 2 || sizeZ < 2)
+                    throw new IOException(fileName + " is not a volume: each size must be at least 2.");
+                long length = 2L * sizeX * sizeY * sizeZ;
+                if (reader.BaseStream.Length - 6 < length)
+                    throw new EndOfStreamException(fileName + " is shorter than its " + sizeX + " x " + sizeY + " x " + sizeZ + " voxels.");
+                voxels = reader.ReadBytes((int)length);
+            }
+
+            closeVolumeToolStripMenuItem_Click(this, EventArgs.Empty);
+
+            VolumeData* v = Module1.InitVolumeData((VolumeData*)Module1.NewObject((uint)sizeof(VolumeData)), sizeX, sizeY, sizeZ);
+            System.Runtime.InteropServices.Marshal.Copy(voxels, 0, (IntPtr)Module1.GetVoxelPointer(v, 0), voxels.Length);
+            Module1.BuildGradientVolume(v);
+
+            // Density d, 12 bits, counts in bin d / 16.
+            ushort* voxel = Module1.GetVoxelPointer(v, 0);
+            for (int i = voxels.Length / 2; i > 0; i--)
+                fvDensityHistogram[Math.Min((int)*voxel++, 4095) >> 4] += 1.0f;
+
+            pVolumeData = v;
+            volumeRenderControl.setVolumeData(pVolumeData);
+
+            histogramLabel.Invalidate();
+
+            closeVolumeToolStripMenuItem.Enabled = true;
+
+            trackBar1_Update();
+        }
+
         unsafe
         private void closeVolumeToolStripMenuItem_Click(object sender, EventArgs e)
         {
@@ -666,11 +729,11 @@ namespace VolVis
             // closing is idempotent.
             if (v != null)
             {
-                if (v->nTexId != 0)
+                if (v->nTexId != null)
                     Module1.delete(v->nTexId);
-                if (v->nTexId2 != 0)
+                if (v->nTexId2 != null)
                     Module1.delete(v->nTexId2);
-                if (v->nTexFBO != 0)
+                if (v->nTexFBO != null)
                     Module1.delete(v->nTexFBO);
                 Module1.delete(v);
 
@@ -882,6 +945,164 @@ namespace VolVis
            // This restores the cursor that the mouse-move handling may have changed over the
            // histogram.
            Cursor = Cursors.Default;
+        }
+
+        // A control point's handle reaches this many pixels to each side of the point.
+        private const int HandleSize = 4;
+
+        // Density 0..4095 runs across the histogram label, alpha 0..1 up it.
+        private float densityToX(int density)
+        {
+            return density * (histogramLabel.ClientSize.Width - 1) / 4095.0f;
+        }
+
+        private float alphaToY(float alpha)
+        {
+            return (1.0f - alpha) * (histogramLabel.ClientSize.Height - 1);
+        }
+
+        private int xToDensity(int x)
+        {
+            return Math.Max(0, Math.Min(4095, (int)(x * 4095.0f / (histogramLabel.ClientSize.Width - 1) + 0.5f)));
+        }
+
+        private float yToAlpha(int y)
+        {
+            return 1.0f - y / (float)(histogramLabel.ClientSize.Height - 1);
+        }
+
+        /// <summary>
+        /// The index of the control point whose handle is under p, or -1.
+        /// </summary>
+        unsafe
+        private int findControlPoint(Point p)
+        {
+            std.ColourMap.iterator it;
+            int tolerance = xToDensity(HandleSize);
+            Module1.FindTransferEntry(pTransferFunction, &it, xToDensity(p.X), tolerance);
+            if (it.ptr == pTransferFunction->points.last
+                || Math.Abs(alphaToY(Module1.GetColourAlpha(&it.ptr->second)) - p.Y) > HandleSize)
+                return -1;
+            return (int)(it.ptr - pTransferFunction->points.first);
+        }
+
+        /// <summary>
+        /// Rebuilds the table after the control points changed, and shows it everywhere.
+        /// </summary>
+        unsafe
+        private void transferFunctionChanged()
+        {
+            Module1.UpdateTransferFunction(pTransferFunction);
+            volumeRenderControl.setTransferFunction(&pTransferFunction->rgba[0]);
+            histogramLabel.Invalidate();
+            transferPreviewLabel.Invalidate();
+        }
+
+        unsafe
+        private void histogramLabel_Paint(object sender, PaintEventArgs e)
+        {
+            Graphics g = e.Graphics;
+            int height = histogramLabel.ClientSize.Height;
+
+            // the 256 bins, log-scaled so that small counts still show
+            float max = 0.0f;
+            for (int i = 0; i < 256; i++)
+                max = Math.Max(max, fvDensityHistogram[i]);
+            if (max > 0.0f)
+            {
+                float scale = (height - 1) / Module1.NaturalLogFloat(max + 1.0f);
+                for (int i = 0; i < 256; i++)
+                {
+                    float x = densityToX(i * 16 + 8);
+                    g.DrawLine(Pens.DimGray, x, height - 1, x, height - 1 - Module1.NaturalLogFloat(fvDensityHistogram[i] + 1.0f) * scale);
+                }
+            }
+
+            // the alpha curve, straight between the control points and level beyond them
+            std.ColourMap.iterator it;
+            std.ColourMap.value_type* last = pTransferFunction->points.last;
+            List<PointF> curve = new List<PointF>();
+            for (Module1.GetTransferBeginIterator(pTransferFunction, &it); it.ptr != last; Module1.AdvanceConstIterator((std.ColourMap.const_iterator*)&it))
+                curve.Add(new PointF(densityToX(it.ptr->first), alphaToY(Module1.GetColourAlpha(&it.ptr->second))));
+            if (curve.Count == 0)
+                return;
+            curve.Insert(0, new PointF(0.0f, curve[0].Y));
+            curve.Add(new PointF(histogramLabel.ClientSize.Width - 1, curve[curve.Count - 1].Y));
+            g.DrawLines(Pens.White, curve.ToArray());
+
+            // a handle for each control point, in its colour
+            int index = 1;
+            for (Module1.GetTransferBeginIterator(pTransferFunction, &it); it.ptr != last; Module1.AdvanceConstIterator((std.ColourMap.const_iterator*)&it))
+            {
+                Colour* c = &it.ptr->second;
+                RectangleF handle = new RectangleF(curve[index].X - HandleSize, curve[index].Y - HandleSize, 2 * HandleSize, 2 * HandleSize);
+                index++;
+                using (SolidBrush brush = new SolidBrush(System.Drawing.Color.FromArgb((int)(Module1.GetColourRed(c) * 255.0f + 0.5f),
+                                                                                         (int)(Module1.GetColourGreen(c) * 255.0f + 0.5f),
+                                                                                         (int)(Module1.GetColourBlue(c) * 255.0f + 0.5f))))
+                    g.FillRectangle(brush, handle);
+                g.DrawRectangle(Pens.White, handle.X, handle.Y, handle.Width, handle.Height);
+            }
+        }
+
+        private void histogramLabel_MouseDown(object sender, MouseEventArgs e)
+        {
+            // the handle under the pointer, if any, is the one that a drag moves
+            nTransferControlPoint = findControlPoint(e.Location);
+            bTransferControlPointMoved = false;
+        }
+
+        unsafe
+        private void histogramLabel_MouseMove(object sender, MouseEventArgs e)
+        {
+            if (e.Button != MouseButtons.Left || nTransferControlPoint < 0)
+            {
+                Cursor = findControlPoint(e.Location) >= 0 ? Cursors.Hand : Cursors.Default;
+                return;
+            }
+
+            std.NativeVector* points = &pTransferFunction->points;
+            std.ColourMap.value_type* point = points->first + nTransferControlPoint;
+            // The point stays between its neighbours, so the points stay in order.
+            int lowest = point == points->first ? 0 : point[-1].first + 1;
+            int highest = point + 1 == points->last ? 4095 : point[1].first - 1;
+            point->first = Math.Max(lowest, Math.Min(highest, xToDensity(e.X)));
+            Module1.SetColourAlpha(&point->second, yToAlpha(e.Y));
+            bTransferControlPointMoved = true;
+
+            transferFunctionChanged();
+        }
+
+        unsafe
+        private void histogramLabel_Click(object sender, EventArgs e)
+        {
+            // the end of a drag is no click
+            if (bTransferControlPointMoved)
+                return;
+
+            Point p = histogramLabel.PointToClient(Control.MousePosition);
+            int index = findControlPoint(p);
+            if (index >= 0)
+            {
+                Colour* colour = &(pTransferFunction->points.first + index)->second;
+                cpColorDialog.Color = System.Drawing.Color.FromArgb((int)(Module1.GetColourRed(colour) * 255.0f + 0.5f),
+                                                                    (int)(Module1.GetColourGreen(colour) * 255.0f + 0.5f),
+                                                                    (int)(Module1.GetColourBlue(colour) * 255.0f + 0.5f));
+                if (cpColorDialog.ShowDialog(this) != DialogResult.OK)
+                    return;
+                Module1.SetColourRgb(colour, cpColorDialog.Color.R / 255.0f, cpColorDialog.Color.G / 255.0f, cpColorDialog.Color.B / 255.0f);
+            }
+            else
+            {
+                // a new point, in the colour that the function has there now
+                int density = xToDensity(p.X);
+                float* entry = &pTransferFunction->rgba[density * 4];
+                Colour colour;
+                Module1.SetColourRgba(&colour, entry[0], entry[1], entry[2], yToAlpha(p.Y));
+                Module1.AddTransferEntry(pTransferFunction, density, &colour);
+            }
+
+            transferFunctionChanged();
         }
         #endregion
     }

@@ -11,7 +11,7 @@ namespace std {
     internal struct NativeAssignable {
         [SpecialName]
         public static unsafe void AssignFrom(NativeAssignable* destination, NativeAssignable* source) {
-            Module1.AssignNativeValue(destination, source);
+            Module1.AssignNative(destination, source);
         }
     }
 }

@@ -10,7 +10,7 @@ namespace std {
     internal struct NativeMovable {
         [SpecialName]
         public static unsafe void MoveAssign(NativeMovable* destination, NativeMovable* source) {
-            Module1.MoveNativeValue(destination, source);
+            Module1.MoveNative(destination, source);
         }
     }
 }
