@@ -1661,8 +1661,8 @@ partial class Module1
     }
 
     /// <summary>
-    /// The iterator stores the container pointer at offset 0 and the first position, copied from
-    /// the transfer's field after the first pointer-sized one, after it.
+    /// The iterator stores the container pointer at offset 0 and, one pointer further on, the first
+    /// position, copied from the transfer's field at that same offset.
     /// </summary>
     internal unsafe static std.ColourMap.iterator* GetTransferBeginIterator(VolVis.TransferFunction* transfer, std.ColourMap.iterator* result)
     {
