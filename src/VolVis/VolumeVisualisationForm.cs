@@ -971,6 +971,14 @@ namespace VolVis
             return 1.0f - y / (float)(histogramLabel.ClientSize.Height - 1);
         }
 
+        unsafe
+        private static System.Drawing.Color toColor(Colour* colour)
+        {
+            return System.Drawing.Color.FromArgb((int)(Module1.GetColourRed(colour) * 255.0f + 0.5f),
+                                                 (int)(Module1.GetColourGreen(colour) * 255.0f + 0.5f),
+                                                 (int)(Module1.GetColourBlue(colour) * 255.0f + 0.5f));
+        }
+
         /// <summary>
         /// The index of the control point whose handle is under p, or -1.
         /// </summary>
@@ -1032,14 +1040,11 @@ namespace VolVis
 
             // a handle for each control point, in its colour
             int index = 1;
-            for (Module1.GetTransferBeginIterator(pTransferFunction, &it); it.ptr != last; Module1.AdvanceConstIterator((std.ColourMap.const_iterator*)&it))
+            for (Module1.GetTransferBeginIterator(pTransferFunction, &it); it.ptr != last; Module1.AdvanceConstIterator((std.ColourMap.const_iterator*)&it), index++)
             {
                 Colour* c = &it.ptr->second;
                 RectangleF handle = new RectangleF(curve[index].X - HandleSize, curve[index].Y - HandleSize, 2 * HandleSize, 2 * HandleSize);
-                index++;
-                using (SolidBrush brush = new SolidBrush(System.Drawing.Color.FromArgb((int)(Module1.GetColourRed(c) * 255.0f + 0.5f),
-                                                                                         (int)(Module1.GetColourGreen(c) * 255.0f + 0.5f),
-                                                                                         (int)(Module1.GetColourBlue(c) * 255.0f + 0.5f))))
+                using (SolidBrush brush = new SolidBrush(toColor(c)))
                     g.FillRectangle(brush, handle);
                 g.DrawRectangle(Pens.White, handle.X, handle.Y, handle.Width, handle.Height);
             }
@@ -1085,9 +1090,7 @@ namespace VolVis
             if (index >= 0)
             {
                 Colour* colour = &(pTransferFunction->points.first + index)->second;
-                cpColorDialog.Color = System.Drawing.Color.FromArgb((int)(Module1.GetColourRed(colour) * 255.0f + 0.5f),
-                                                                    (int)(Module1.GetColourGreen(colour) * 255.0f + 0.5f),
-                                                                    (int)(Module1.GetColourBlue(colour) * 255.0f + 0.5f));
+                cpColorDialog.Color = toColor(colour);
                 if (cpColorDialog.ShowDialog(this) != DialogResult.OK)
                     return;
                 Module1.SetColourRgb(colour, cpColorDialog.Color.R / 255.0f, cpColorDialog.Color.G / 255.0f, cpColorDialog.Color.B / 255.0f);
