@@ -214,7 +214,7 @@ namespace VolVis
             // 
             this.tableLayoutPanel.ColumnCount = 2;
             this.tableLayoutPanel.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 100F));
-            this.tableLayoutPanel.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Absolute, 279F));
+            this.tableLayoutPanel.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.AutoSize));
             this.tableLayoutPanel.Controls.Add(this.panelOpenGL, 0, 0);
             this.tableLayoutPanel.Controls.Add(this.navigationGroupBox, 0, 1);
             this.tableLayoutPanel.Controls.Add(this.groupBoxView, 1, 1);
