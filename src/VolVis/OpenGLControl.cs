@@ -15,10 +15,6 @@ namespace VolVis {
             try {
                 this.DeviceContext = null;
                 this.RenderContext = null;
-                CreateParams createParams = this.CreateParams;
-                // Win32 class styles CS_VREDRAW | CS_HREDRAW (3) and CS_OWNDC (32); an OpenGL
-                // context needs a device context that stays with the window.
-                createParams.ClassStyle |= 3 | 32;
                 // All painting goes through OnPaint and the background is never erased, so GL
                 // output is not overdrawn by GDI between frames.
                 this.SetStyle(
@@ -37,6 +33,16 @@ namespace VolVis {
                 if (!flag) {
                     base.Dispose(true);
                 }
+            }
+        }
+
+        protected override CreateParams CreateParams {
+            get {
+                CreateParams createParams = base.CreateParams;
+                // Win32 class styles CS_VREDRAW | CS_HREDRAW (3) and CS_OWNDC (32); an OpenGL
+                // context needs a device context that stays with the window.
+                createParams.ClassStyle |= 3 | 32;
+                return createParams;
             }
         }
 
@@ -63,13 +69,13 @@ namespace VolVis {
         }
 
         /// <summary>
-        /// The handle field is left as it is after deletion, so this must run at most once, from
-        /// Dispose.
+        /// The handle field is cleared after deletion, so a second Dispose deletes nothing.
         /// </summary>
         private unsafe void DeleteRenderContext() {
             HGLRC__* hglrc__ = (HGLRC__*)this.RenderContext;
             if (hglrc__ != null) {
                 Module1.wglDeleteContext((HGLRC__*)hglrc__);
+                this.RenderContext = null;
             }
         }
 

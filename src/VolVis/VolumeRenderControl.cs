@@ -247,7 +247,7 @@ namespace VolVis {
                 if ((rm & (RenderMode.Slice2D | RenderMode.Slice3D)) != RenderMode.Free) {
                     // An index from a longer axis could point past the new axis, so it restarts at
                     // 0.
-                    if (this.nSlice > this.getSliceCount()) {
+                    if (this.nSlice >= this.getSliceCount()) {
                         this.nSlice = (ushort)0;
                     }
                     ushort* ptr = (ushort*)this.pSlice;

@@ -65,6 +65,7 @@ namespace VolVis
                         // The histogram is freed before the null checks because the constructor
                         // always allocates it.
                         Module1.FreeMemory(fvDensityHistogram);
+                        fvDensityHistogram = null;
                         if (pTransferFunction != null)
                         {
                             // The vector storage inside the transfer function is released before
@@ -72,6 +73,7 @@ namespace VolVis
                             // would leave that storage unreachable.
                             Module1.ReleaseNativeVector((std.NativeVector*)pTransferFunction);
                             Module1.delete(pTransferFunction);
+                            pTransferFunction = null;
                         }
                         if (pVolumeData != null)
                         {
@@ -82,6 +84,7 @@ namespace VolVis
                             if (v->nTexId2 != null) Module1.delete(v->nTexId2);
                             if (v->nTexFBO != null) Module1.delete(v->nTexFBO);
                             Module1.delete(v);
+                            pVolumeData = null;
                         }
                     }
                 }
@@ -782,10 +785,14 @@ namespace VolVis
             // Maximum = -1 would be invalid.
             trackBar1.Enabled = (sliceCount != 0);
 
-            // TrackBar pulls Value down to the new Maximum when it shrinks, so the setSlice call
-            // below always gets an index within range. For example, 64 slices give indices 0..63.
+            // Value is pulled down to the new Maximum when it shrinks (Mono's TrackBar keeps it), so
+            // the setSlice call below always gets an index within range. For example, 64 slices
+            // give indices 0..63.
             if (sliceCount != 0)
+            {
                 trackBar1.Maximum = sliceCount - 1;
+                trackBar1.Value = Math.Min(trackBar1.Value, trackBar1.Maximum);
+            }
 
             // make sure the current slice index is okay
             volumeRenderControl.setSlice((ushort)trackBar1.Value);
@@ -923,6 +930,7 @@ namespace VolVis
                 // 258-pixel label inside its border.
                 g.DrawLine(tfPen, i, 0, i, 15);
             }
+            tfPen.Dispose();
 
         }
 
