@@ -11,7 +11,7 @@ namespace VolVis {
         protected unsafe HGLRC__* RenderContext;
 
         public unsafe OpenGLControl() {
-            bool flag = false;
+            bool constructed = false;
             try {
                 this.DeviceContext = null;
                 this.RenderContext = null;
@@ -26,11 +26,11 @@ namespace VolVis {
                 this.SetStyle(ControlStyles.OptimizedDoubleBuffer, false);
                 this.Dock = DockStyle.Fill;
                 this.DoubleBuffered = false;
-                flag = true;
+                constructed = true;
             } finally {
                 // If any step threw, release the control here because the caller never receives
                 // the half-built object.
-                if (!flag) {
+                if (!constructed) {
                     base.Dispose(true);
                 }
             }
@@ -72,9 +72,8 @@ namespace VolVis {
         /// The handle field is cleared after deletion, so a second Dispose deletes nothing.
         /// </summary>
         private unsafe void DeleteRenderContext() {
-            HGLRC__* hglrc__ = (HGLRC__*)this.RenderContext;
-            if (hglrc__ != null) {
-                Module1.wglDeleteContext((HGLRC__*)hglrc__);
+            if (this.RenderContext != null) {
+                Module1.wglDeleteContext(this.RenderContext);
                 this.RenderContext = null;
             }
         }
@@ -84,30 +83,30 @@ namespace VolVis {
         /// pixel coordinates.
         /// </summary>
         protected override unsafe void OnPaint(PaintEventArgs e) {
-            double num2 = (double)this.Height;
-            double num = (double)this.Width;
-            double num5;
-            double num4;
-            // The shorter side always spans -0.5..0.5. At 800x600, num4 = 0.5 and num5 = 800 /
-            // 1200 = 0.667.
-            if (num2 <= num) {
-                num4 = 0.5;
-                num5 = num / (num2 * 2.0);
+            double height = this.Height;
+            double width = this.Width;
+            double halfWidth;
+            double halfHeight;
+            // The shorter side always spans -0.5..0.5. At 800x600, halfHeight = 0.5 and halfWidth
+            // = 800 / 1200 = 0.667.
+            if (height <= width) {
+                halfHeight = 0.5;
+                halfWidth = width / (height * 2.0);
             } else {
-                num4 = num2 / (num * 2.0);
-                num5 = 0.5;
+                halfHeight = height / (width * 2.0);
+                halfWidth = 0.5;
             }
             // GL_COLOR_BUFFER_BIT | GL_DEPTH_BUFFER_BIT.
             Module1.glClear(16640U);
             Module1.glMatrixMode(5889U);
             Module1.glLoadIdentity();
-            Module1.gluPerspective(45.0, num / num2, 0.01, 100.0);
+            Module1.gluPerspective(45.0, width / height, 0.01, 100.0);
             Module1.glMatrixMode(5888U);
             Module1.glLoadIdentity();
             this.OnRenderScene();
             Module1.glMatrixMode(5889U);
             Module1.glLoadIdentity();
-            Module1.gluOrtho2D(-num5, num5, -num4, num4);
+            Module1.gluOrtho2D(-halfWidth, halfWidth, -halfHeight, halfHeight);
             Module1.glMatrixMode(5888U);
             Module1.glLoadIdentity();
             this.OnRenderScene2D();
@@ -115,12 +114,12 @@ namespace VolVis {
             Module1.glLoadIdentity();
             // One unit per pixel with the origin at the bottom left, so HUD code can place items
             // in window pixels.
-            Module1.gluOrtho2D(0.0, num - 1.0, 0.0, num2 - 1.0);
+            Module1.gluOrtho2D(0.0, width - 1.0, 0.0, height - 1.0);
             Module1.glMatrixMode(5888U);
             Module1.glLoadIdentity();
             this.OnRenderHUD();
             // Swap only after all three passes, otherwise a partial frame would be shown.
-            Module1.SwapBuffers((HDC__*)this.DeviceContext);
+            Module1.SwapBuffers(this.DeviceContext);
             base.OnPaint(e);
         }
 
