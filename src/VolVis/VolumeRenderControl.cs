@@ -81,11 +81,11 @@ namespace VolVis {
         protected Point ptMouse;
 
         public unsafe VolumeRenderControl() {
-            bool flag = false;
+            bool constructed = false;
             try {
                 this.pVolumeData = null;
                 this.renderMode = RenderMode.Free;
-                this.nSlice = (ushort)0;
+                this.nSlice = 0;
                 this.fSlice = 0F;
                 this.pSlice = null;
                 // Four vertices of x,y floats for the slice quad (8 floats).
@@ -97,17 +97,16 @@ namespace VolVis {
                 this.pshTransferVolume = null;
                 this.fDistance = -2F;
                 // Rotation starts as the identity, with the first component 1 and the others 0.
-                Quaternion* rotation = (Quaternion*)Module1.NewObject(16U);
+                Quaternion* rotation = (Quaternion*)Module1.NewObject((uint)sizeof(Quaternion));
                 bool rotationCreated = false;
                 try {
                     if (rotation != null) {
-                        *(float*)rotation = 1f;
-                        *(float*)((nint)rotation + 4) = 0f;
-                        *(float*)((nint)rotation + 8) = 0f;
-                        *(float*)((nint)rotation + 12) = 0f;
-                        Quaternion* initializedRotation = (Quaternion*)rotation;
+                        rotation->w = 1f;
+                        rotation->x = 0f;
+                        rotation->y = 0f;
+                        rotation->z = 0f;
                         rotationCreated = true;
-                        this.pqRotation = initializedRotation;
+                        this.pqRotation = rotation;
                     } else {
                         this.pqRotation = null;
                         rotationCreated = true;
@@ -123,15 +122,13 @@ namespace VolVis {
                 bool lightCreated = false;
                 try {
                     if (light != null) {
-                        light->px = (float*)light;
-                        Vector3* lightY = (Vector3*)((nint)light + 4);
-                        light->py = (float*)lightY;
-                        Vector3* lightZ = (Vector3*)((nint)light + 8);
-                        light->pz = (float*)lightZ;
-                        *(float*)light = 1f;
-                        *(float*)lightY = -1f;
-                        *(float*)lightZ = -1f;
-                        lightVector = (Vector3*)light;
+                        light->px = &light->x;
+                        light->py = &light->y;
+                        light->pz = &light->z;
+                        light->x = 1f;
+                        light->y = -1f;
+                        light->z = -1f;
+                        lightVector = light;
                         lightCreated = true;
                     } else {
                         lightVector = null;
@@ -151,9 +148,9 @@ namespace VolVis {
                 this.fSpecular = 100f;
                 this.fStep = 0.005f;
                 this.fThreshold = 0.00125f;
-                flag = true;
+                constructed = true;
             } finally {
-                if (!flag) {
+                if (!constructed) {
                     base.Dispose(true);
                 }
             }
@@ -194,15 +191,15 @@ namespace VolVis {
                 switch (this.renderMode) {
                     case RenderMode.XY2D:
                     case RenderMode.XY:
-                        result = (ushort)(*(int*)((nint)pData + 8) * 4 - 2);
+                        result = (ushort)(pData->sizeZ * 4 - 2);
                         break;
                     case RenderMode.XZ2D:
                     case RenderMode.XZ:
-                        result = (ushort)(*(int*)((nint)pData + 4) * 4 - 2);
+                        result = (ushort)(pData->sizeY * 4 - 2);
                         break;
                     case RenderMode.YZ2D:
                     case RenderMode.YZ:
-                        result = (ushort)(*(int*)pData * 4 - 2);
+                        result = (ushort)(pData->sizeX * 4 - 2);
                         break;
                     default:
                         result = 0;
@@ -248,11 +245,10 @@ namespace VolVis {
                     // An index from a longer axis could point past the new axis, so it restarts at
                     // 0.
                     if (this.nSlice >= this.getSliceCount()) {
-                        this.nSlice = (ushort)0;
+                        this.nSlice = 0;
                     }
-                    ushort* ptr = (ushort*)this.pSlice;
-                    if (ptr != (ushort*)0) {
-                        Module1.FreeMemory(ptr);
+                    if (this.pSlice != null) {
+                        Module1.FreeMemory(this.pSlice);
                         this.pSlice = null;
                     }
                     this.updateSlice();
@@ -264,13 +260,13 @@ namespace VolVis {
         }
 
         public unsafe void setSlice(ushort slice) {
-            float val;
+            float coordinate;
             VolumeData* pData = pVolumeData;
             if (pData != null) {
                 VolumeRenderControl.RenderMode rm = renderMode;
                 // Only the 2D modes store the index and skip repeats; the 3D modes write the new
                 // coordinate each time.
-                if ((rm & RenderMode.XY2D) != RenderMode.Free) {
+                if ((rm & RenderMode.Slice2D) != RenderMode.Free) {
                     if (nSlice == slice) {
                         return;
                     }
@@ -290,25 +286,25 @@ namespace VolVis {
                         // Centres on voxel samples: slice 0 of a 64-deep axis gives 0.5 / 64 =
                         // 0.0078. The value is written into the third coordinate of all four
                         // vertices.
-                        val = (float)(((uint)slice * 0.25 + 0.5) / (float)(*(int*)((nint)pData + 8)));
+                        coordinate = (float)((slice * 0.25 + 0.5) / pData->sizeZ);
                         fvSliceTextureCoordinates[2] = 
                             fvSliceTextureCoordinates[5] = 
                             fvSliceTextureCoordinates[8] = 
-                            fvSliceTextureCoordinates[11] = val;
+                            fvSliceTextureCoordinates[11] = coordinate;
                         break;
                     case RenderMode.XZ:
-                        val = (float)(((uint)slice * 0.25 + 0.5) / (float)(*(int*)((nint)pData + 4)));
+                        coordinate = (float)((slice * 0.25 + 0.5) / pData->sizeY);
                         fvSliceTextureCoordinates[1] =
                             fvSliceTextureCoordinates[4] =
                             fvSliceTextureCoordinates[7] =
-                            fvSliceTextureCoordinates[10] = val;
+                            fvSliceTextureCoordinates[10] = coordinate;
                         break;
                     case RenderMode.YZ:
-                        val = (float)(((uint)slice * 0.25 + 0.5) / (float)(*(int*)pData));
+                        coordinate = (float)((slice * 0.25 + 0.5) / pData->sizeX);
                         fvSliceTextureCoordinates[0] = 
                             fvSliceTextureCoordinates[3] = 
                             fvSliceTextureCoordinates[6] =
-                            fvSliceTextureCoordinates[9] = val;
+                            fvSliceTextureCoordinates[9] = coordinate;
                         break;
                     default:
                         return;
@@ -349,21 +345,21 @@ namespace VolVis {
         protected unsafe void _updateSliceScale(int nWidth, int nHeight) {
             float height;
             float width;
-            float value = (float)((double)(float)nWidth / (float)nHeight);
+            float imageAspect = (float)nWidth / nHeight;
             float scale = 0.5F;
             if (nWidth > nHeight) {
                 if (base.Width > base.Height) {
-                    float controlAspect = (float)((double)(float)base.Width / (float)base.Height);
-                    scale = ((double)value < (double)controlAspect ? value : controlAspect) * 0.5F;
+                    float controlAspect = (float)base.Width / base.Height;
+                    scale = (imageAspect < controlAspect ? imageAspect : controlAspect) * 0.5F;
                 }
                 width = scale;
-                height = (float)((double)scale / (double)value);
+                height = scale / imageAspect;
             } else {
                 if (base.Width < base.Height) {
-                    float controlAspect = (float)((double)(float)base.Width / (float)base.Height);
-                    scale = (float)(0.5 / ((double)value > (double)controlAspect ? value : controlAspect));
+                    float controlAspect = (float)base.Width / base.Height;
+                    scale = 0.5F / (imageAspect > controlAspect ? imageAspect : controlAspect);
                 }
-                width = (float)((double)scale * (double)value);
+                width = scale * imageAspect;
                 height = scale;
             }
             // Corners are written in order bottom-left, bottom-right, top-right, top-left to match
@@ -377,41 +373,41 @@ namespace VolVis {
         protected unsafe void updateSlice() {
             VolumeData* pData = pVolumeData;
             if (pData != null) {
-                uint w,h,d;
+                uint pixels, height, width;
                 switch (renderMode) {
                     case RenderMode.XY2D:
                     case RenderMode.XY:
-                        h = (uint)*(int*)((nint)pData + 4);
-                        d = (uint)*(int*)((nint)pData);
-                        w = d * h;
-                        this._updateSliceScale((int)d, (int)h);
+                        height = (uint)pData->sizeY;
+                        width = (uint)pData->sizeX;
+                        pixels = width * height;
+                        this._updateSliceScale((int)width, (int)height);
                         break;
                     case RenderMode.XZ2D:
                     case RenderMode.XZ:
-                        h = (uint)*(int*)((nint)pData + 8);
-                        d = (uint)*(int*)((nint)pData);
-                        w = h * d;
-                        this._updateSliceScale((int)d, (int)h);
+                        height = (uint)pData->sizeZ;
+                        width = (uint)pData->sizeX;
+                        pixels = height * width;
+                        this._updateSliceScale((int)width, (int)height);
                         break;
                     case RenderMode.YZ2D:
                     case RenderMode.YZ:
-                        h = (uint)*(int*)((nint)pData + 8);
-                        d = (uint)*(int*)((nint)pData + 4);
-                        w = h * d;
-                        this._updateSliceScale((int)d, (int)h);
+                        height = (uint)pData->sizeZ;
+                        width = (uint)pData->sizeY;
+                        pixels = height * width;
+                        this._updateSliceScale((int)width, (int)height);
                         break;
                     default:
                         return;
                 }
-                // 2D modes copy the slice on the CPU into a 16-bit buffer of w pixels.
-                if ((this.renderMode & RenderMode.XY2D) != RenderMode.Free) {
+                // 2D modes copy the slice on the CPU into a 16-bit buffer of that many pixels.
+                if ((this.renderMode & RenderMode.Slice2D) != RenderMode.Free) {
                     if (this.pSlice != null) {
-                        Module1.FreeMemory((void*)this.pSlice);
+                        Module1.FreeMemory(this.pSlice);
                     }
                     // Two bytes per pixel. If doubling would overflow 32 bits, the request becomes
                     // UInt32.MaxValue so that it fails rather than wrapping to a small buffer.
-                    uint num = (w <= (uint)Int32.MaxValue) ? (w << 1) : UInt32.MaxValue;
-                    this.pSlice = (ushort*)Module1.AllocateMemory(num);
+                    uint byteCount = (pixels <= (uint)Int32.MaxValue) ? (pixels << 1) : UInt32.MaxValue;
+                    this.pSlice = (ushort*)Module1.AllocateMemory(byteCount);
                     // 2D texture coordinates cover the whole slice texture, 0..1 on both axes.
                     this.fvSliceTextureCoordinates[0] = this.fvSliceTextureCoordinates[6] = 0f;
                     this.fvSliceTextureCoordinates[2] = this.fvSliceTextureCoordinates[4] = 1f;
@@ -474,26 +470,20 @@ namespace VolVis {
         /// </summary>
         protected unsafe void renderCube() {
             VolumeData* pData = pVolumeData;
-            float x = *(int*)pData;
-            float y = *(int*)((nint)pData + 4);
-            float z = *(int*)((nint)pData + 8);
+            float x = pData->sizeX;
+            float y = pData->sizeY;
+            float z = pData->sizeZ;
             float max, x1, y1, z1;
             if (x > y) {
-                float val;
-                if (x > z) val = x;
-                else val = z;
-                max = val;
+                max = x > z ? x : z;
             } else {
-                float val;
-                if (y > z) val = y;
-                else val = z;
-                max = val;
+                max = y > z ? y : z;
             }
             // The longest side spans -0.5..0.5. For 256x128x64: x = 0.5, y = 0.25, z = 0.125.
             max *= 2;
-            x = (float)(x / max);
-            y = (float)(y / max);
-            z = (float)(z / max);
+            x /= max;
+            y /= max;
+            z /= max;
             // Six quads (GL_QUADS). Each corner's colour is its position mapped to 0..1, so (+x,
             // +y, +z) is white and (-x, -y, -z) is black.
             Module1.glBegin(7);
@@ -566,22 +556,22 @@ namespace VolVis {
         protected override unsafe void OnResize(EventArgs e) {
             base.OnResize(e);
             VolumeData* pData = this.pVolumeData;
-            if (pData != (VolumeData*)0) {
+            if (pData != null) {
                 switch (this.renderMode) {
                     case RenderMode.Free:
                         this.updateFrameBufferObjects();
                         break;
                     case RenderMode.XY2D:
                     case RenderMode.XY:
-                        this._updateSliceScale(*(int*)pData, *(int*)((nint)pData + 4));
+                        this._updateSliceScale(pData->sizeX, pData->sizeY);
                         break;
                     case RenderMode.XZ2D:
                     case RenderMode.XZ:
-                        this._updateSliceScale(*(int*)pData, *(int*)((nint)pData + 8));
+                        this._updateSliceScale(pData->sizeX, pData->sizeZ);
                         break;
                     case RenderMode.YZ2D:
                     case RenderMode.YZ:
-                        this._updateSliceScale(*(int*)((nint)pData + 4), *(int*)((nint)pData + 8));
+                        this._updateSliceScale(pData->sizeY, pData->sizeZ);
                         break;
                 }
             }
