@@ -823,34 +823,33 @@ partial class Module1
     }
 
     /// <summary>
-    /// Lays out the volume header by byte offset. The layout is: sizes at 0..8; ceil-log2 exponents
-    /// at 12..14; the seven non-zero corner offsets at 16..32; the last index per axis as floats at
-    /// 36..44; then the source, resampled and gradient buffer pointers from 48. Only the source
-    /// buffer is allocated here. The other two stay null until BuildGradientVolume runs.
+    /// Fills the volume header: the sizes, their ceil-log2 exponents, the seven non-zero corner
+    /// offsets, the last index per axis as floats, then the source, resampled and gradient
+    /// buffer pointers. Only the source buffer is allocated here. The other two stay null until
+    /// BuildGradientVolume runs.
     /// </summary>
     internal unsafe static VolVis.VolumeData* InitVolumeData(VolVis.VolumeData* volume, ushort _sizeX, ushort _sizeY, ushort _sizeZ)
     {
-        byte* fields = (byte*)volume;
         int sizeX = _sizeX;
         int sliceSize = _sizeY * sizeX;
-        *(int*)fields = sizeX;
-        *(int*)(fields + 4) = _sizeY;
-        *(int*)(fields + 8) = _sizeZ;
-        fields[12] = powerOf2Exp(_sizeX);
-        fields[13] = powerOf2Exp(_sizeY);
-        fields[14] = powerOf2Exp(_sizeZ);
-        *(int*)(fields + 16) = sizeX + 1;
-        *(int*)(fields + 20) = sliceSize;
-        *(int*)(fields + 24) = sliceSize + 1;
-        *(int*)(fields + 28) = sizeX + sliceSize;
-        *(int*)(fields + 32) = sizeX + sliceSize + 1;
-        *(float*)(fields + 36) = _sizeX - 1f;
-        *(float*)(fields + 40) = _sizeY - 1f;
-        *(float*)(fields + 44) = _sizeZ - 1f;
+        volume->sizeX = sizeX;
+        volume->sizeY = _sizeY;
+        volume->sizeZ = _sizeZ;
+        volume->log2X = powerOf2Exp(_sizeX);
+        volume->log2Y = powerOf2Exp(_sizeY);
+        volume->log2Z = powerOf2Exp(_sizeZ);
+        volume->offsetXY = sizeX + 1;
+        volume->offsetZ = sliceSize;
+        volume->offsetXZ = sliceSize + 1;
+        volume->offsetYZ = sizeX + sliceSize;
+        volume->offsetXYZ = sizeX + sliceSize + 1;
+        volume->maxX = _sizeX - 1f;
+        volume->maxY = _sizeY - 1f;
+        volume->maxZ = _sizeZ - 1f;
         // The multiplication is done in uint. If the byte count would exceed uint, the request is
         // clamped to uint.MaxValue rather than wrapping to a small size.
         uint voxelCount = (uint)_sizeX * _sizeY * _sizeZ;
-        *(ushort**)(fields + 48) = (ushort*)NewObject(voxelCount <= 2147483647u ? voxelCount << 1 : uint.MaxValue);
+        volume->nTexId = (ushort*)NewObject(voxelCount <= 2147483647u ? voxelCount << 1 : uint.MaxValue);
         volume->nTexId2 = null;
         volume->nTexFBO = null;
         return volume;
@@ -881,13 +880,12 @@ partial class Module1
     /// </summary>
     internal unsafe static float SampleVolumeTrilinear(VolVis.VolumeData* volume, float x, float y, float z)
     {
-        byte* fields = (byte*)volume;
-        int sizeX = *(int*)fields;
+        int sizeX = volume->sizeX;
         // At the top edge, ix is sizeX-2 and fx becomes about 1. For example, x = 9 with sizeX 10
         // gives ix 8 and fx 1, so the value comes entirely from the last column.
-        int ix = x >= *(float*)(fields + 36) ? sizeX - 2 : global::System.Math.Max((int)x, 0);
-        int iy = y >= *(float*)(fields + 40) ? *(int*)(fields + 4) - 2 : global::System.Math.Max((int)y, 0);
-        int iz = z >= *(float*)(fields + 44) ? *(int*)(fields + 8) - 2 : global::System.Math.Max((int)z, 0);
+        int ix = x >= volume->maxX ? sizeX - 2 : global::System.Math.Max((int)x, 0);
+        int iy = y >= volume->maxY ? volume->sizeY - 2 : global::System.Math.Max((int)y, 0);
+        int iz = z >= volume->maxZ ? volume->sizeZ - 2 : global::System.Math.Max((int)z, 0);
         float fx = x - ix;
         float gx = 1f - fx;
         float fy = y - iy;
@@ -899,17 +897,17 @@ partial class Module1
         float farHigh = fz * fy;
         float nearLow = gy - farLow;
         float nearHigh = fy - farHigh;
-        // The voxel index is (sizeY*iz + iy)*sizeX + ix. The neighbour offsets cached at 16..32
+        // The voxel index is (sizeY*iz + iy)*sizeX + ix. The neighbour offsets cached in the header
         // are added to this base: +1, +sizeX, +slice and their combinations.
-        ushort* voxel = *(ushort**)(fields + 48) + ((*(int*)(fields + 4) * iz + iy) * sizeX + ix);
+        ushort* voxel = volume->nTexId + ((volume->sizeY * iz + iy) * sizeX + ix);
         double sum = (double)voxel[1] * fx * nearLow
             + (double)voxel[0] * gx * nearLow
             + (double)voxel[sizeX] * gx * nearHigh
-            + (double)voxel[*(int*)(fields + 16)] * fx * nearHigh
-            + (double)voxel[*(int*)(fields + 20)] * gx * farLow
-            + (double)voxel[*(int*)(fields + 24)] * fx * farLow
-            + (double)voxel[*(int*)(fields + 28)] * gx * farHigh
-            + (double)voxel[*(int*)(fields + 32)] * fx * farHigh;
+            + (double)voxel[volume->offsetXY] * fx * nearHigh
+            + (double)voxel[volume->offsetZ] * gx * farLow
+            + (double)voxel[volume->offsetXZ] * fx * farLow
+            + (double)voxel[volume->offsetYZ] * gx * farHigh
+            + (double)voxel[volume->offsetXYZ] * fx * farHigh;
         return (float)(sum * 1.5259021893143654e-05);
     }
 
@@ -942,10 +940,9 @@ partial class Module1
     /// </summary>
     internal unsafe static void BuildGradientVolume(VolVis.VolumeData* volume)
     {
-        byte* fields = (byte*)volume;
-        byte log2X = fields[12];
-        byte log2Y = fields[13];
-        byte log2Z = fields[14];
+        byte log2X = volume->log2X;
+        byte log2Y = volume->log2Y;
+        byte log2Z = volume->log2Z;
         // This count is the resampled size, not the source size. For example, sizes 100×64×30 give
         // exponents 7, 6 and 5, so the grid is 128×64×32 = 262144 points.
         uint voxelCount = 1u << (log2X + log2Z + log2Y);
@@ -956,9 +953,9 @@ partial class Module1
         ushort* gradient = (ushort*)NewObject(gradientCount <= 2147483647u ? gradientCount << 1 : uint.MaxValue);
         volume->nTexFBO = gradient;
 
-        float maxX = *(float*)(fields + 36);
-        float maxY = *(float*)(fields + 40);
-        float maxZ = *(float*)(fields + 44);
+        float maxX = volume->maxX;
+        float maxY = volume->maxY;
+        float maxZ = volume->maxZ;
         // The step spreads 2^n samples evenly from 0 to size-1. For example, sizeX 100 and 128
         // samples give a step of 99/127 ≈ 0.78. An exponent of 0 (axis size 1) makes the divisor
         // zero.
@@ -966,11 +963,11 @@ partial class Module1
         float stepY = maxY / ((1 << log2Y) - 1);
         float stepZ = maxZ / ((1 << log2Z) - 1);
 
-        int sizeX = *(int*)fields;
-        int sizeY = *(int*)(fields + 4);
-        int sizeZ = *(int*)(fields + 8);
-        int sliceSize = *(int*)(fields + 20);
-        ushort* data = *(ushort**)(fields + 48);
+        int sizeX = volume->sizeX;
+        int sizeY = volume->sizeY;
+        int sizeZ = volume->sizeZ;
+        int sliceSize = volume->offsetZ;
+        ushort* data = volume->nTexId;
         ushort* resampled = volume->nTexId2;
 
         // The corner order here must match the weight slots filled in the inner loop. Slot 0 is +1
@@ -979,11 +976,11 @@ partial class Module1
         offsets[0] = 1;
         offsets[1] = 0;
         offsets[2] = sizeX;
-        offsets[3] = *(int*)(fields + 16);
-        offsets[4] = *(int*)(fields + 20);
-        offsets[5] = *(int*)(fields + 24);
-        offsets[6] = *(int*)(fields + 28);
-        offsets[7] = *(int*)(fields + 32);
+        offsets[3] = volume->offsetXY;
+        offsets[4] = volume->offsetZ;
+        offsets[5] = volume->offsetXZ;
+        offsets[6] = volume->offsetYZ;
+        offsets[7] = volume->offsetXYZ;
         float* weights = stackalloc float[8];
 
         float posZ = 0f;
@@ -1074,7 +1071,7 @@ partial class Module1
     }
 
     /// <summary>
-    /// Returns the resampled grid, not the source data at 48. It is null before
+    /// Returns the resampled grid, not the source data. It is null before
     /// BuildGradientVolume runs.
     /// </summary>
     internal unsafe static ushort* GetVolumeDataPointer(VolVis.VolumeData* volume)
@@ -1477,11 +1474,11 @@ partial class Module1
     }
 
     /// <summary>
-    /// Indexes the source buffer at offset 48, with no bounds check on i.
+    /// Indexes the source buffer, with no bounds check on i.
     /// </summary>
     internal unsafe static ushort* GetVoxelPointer(VolVis.VolumeData* volume, int i)
     {
-        return *(ushort**)((byte*)volume + 48) + i;
+        return volume->nTexId + i;
     }
 
     internal static float NaturalLogFloat(float _X)
