@@ -849,9 +849,9 @@ partial class Module1
         // The multiplication is done in uint. If the byte count would exceed uint, the request is
         // clamped to uint.MaxValue rather than wrapping to a small size.
         uint voxelCount = (uint)_sizeX * _sizeY * _sizeZ;
-        volume->nTexId = (ushort*)NewObject(voxelCount <= 2147483647u ? voxelCount << 1 : uint.MaxValue);
-        volume->nTexId2 = null;
-        volume->nTexFBO = null;
+        volume->pVoxels = (ushort*)NewObject(voxelCount <= 2147483647u ? voxelCount << 1 : uint.MaxValue);
+        volume->pResampled = null;
+        volume->pGradients = null;
         return volume;
     }
 
@@ -899,7 +899,7 @@ partial class Module1
         float nearHigh = fy - farHigh;
         // The voxel index is (sizeY*iz + iy)*sizeX + ix. The neighbour offsets cached in the header
         // are added to this base: +1, +sizeX, +slice and their combinations.
-        ushort* voxel = volume->nTexId + ((volume->sizeY * iz + iy) * sizeX + ix);
+        ushort* voxel = volume->pVoxels + ((volume->sizeY * iz + iy) * sizeX + ix);
         double sum = (double)voxel[1] * fx * nearLow
             + (double)voxel[0] * gx * nearLow
             + (double)voxel[sizeX] * gx * nearHigh
@@ -935,8 +935,8 @@ partial class Module1
     /// Resamples the volume onto a grid of 2^log2X × 2^log2Y × 2^log2Z points. It also writes four
     /// ushorts per point: a gradient direction encoded around 32767.5, and half the gradient
     /// length. InitVolumeData must have set the size, exponent and offset fields first. The two
-    /// buffers allocated here are owned through nTexId2 and nTexFBO, and FreeVolumeData releases
-    /// them.
+    /// buffers allocated here are owned through pResampled and pGradients, and FreeVolumeData
+    /// releases them.
     /// </summary>
     internal unsafe static void BuildGradientVolume(VolVis.VolumeData* volume)
     {
@@ -946,12 +946,12 @@ partial class Module1
         // This count is the resampled size, not the source size. For example, sizes 100×64×30 give
         // exponents 7, 6 and 5, so the grid is 128×64×32 = 262144 points.
         uint voxelCount = 1u << (log2X + log2Z + log2Y);
-        volume->nTexId2 = (ushort*)NewObject(voxelCount <= 2147483647u ? voxelCount << 1 : uint.MaxValue);
+        volume->pResampled = (ushort*)NewObject(voxelCount <= 2147483647u ? voxelCount << 1 : uint.MaxValue);
         // Each point holds four components, so this buffer is four times the voxel count, and the
         // byte size is twice that again.
         uint gradientCount = voxelCount << 2;
         ushort* gradient = (ushort*)NewObject(gradientCount <= 2147483647u ? gradientCount << 1 : uint.MaxValue);
-        volume->nTexFBO = gradient;
+        volume->pGradients = gradient;
 
         float maxX = volume->maxX;
         float maxY = volume->maxY;
@@ -967,8 +967,8 @@ partial class Module1
         int sizeY = volume->sizeY;
         int sizeZ = volume->sizeZ;
         int sliceSize = volume->offsetZ;
-        ushort* data = volume->nTexId;
-        ushort* resampled = volume->nTexId2;
+        ushort* data = volume->pVoxels;
+        ushort* resampled = volume->pResampled;
 
         // The corner order here must match the weight slots filled in the inner loop. Slot 0 is +1
         // (x+1) and slot 1 is the base voxel, the same pairing SampleVolumeTrilinear uses.
@@ -1076,7 +1076,7 @@ partial class Module1
     /// </summary>
     internal unsafe static ushort* GetVolumeDataPointer(VolVis.VolumeData* volume)
     {
-        return volume->nTexId2;
+        return volume->pResampled;
     }
 
     /// <summary>
@@ -1084,7 +1084,7 @@ partial class Module1
     /// </summary>
     internal unsafe static ushort* GetGradientDataPointer(VolVis.VolumeData* volume)
     {
-        return volume->nTexFBO;
+        return volume->pGradients;
     }
 
     /// <summary>
@@ -1478,7 +1478,7 @@ partial class Module1
     /// </summary>
     internal unsafe static ushort* GetVoxelPointer(VolVis.VolumeData* volume, int i)
     {
-        return volume->nTexId + i;
+        return volume->pVoxels + i;
     }
 
     internal static float NaturalLogFloat(float _X)

@@ -78,11 +78,11 @@ namespace VolVis
                         if (pVolumeData != null)
                         {
                             VolumeData* v = pVolumeData; // local copy
-                            // Each texture and FBO handle is deleted only when it is non-zero,
-                            // since zero marks a resource that was never created.
-                            if (v->nTexId != null) Module1.delete(v->nTexId);
-                            if (v->nTexId2 != null) Module1.delete(v->nTexId2);
-                            if (v->nTexFBO != null) Module1.delete(v->nTexFBO);
+                            // Each buffer is deleted only when it is non-null, since null marks
+                            // one that was never allocated.
+                            if (v->pVoxels != null) Module1.delete(v->pVoxels);
+                            if (v->pResampled != null) Module1.delete(v->pResampled);
+                            if (v->pGradients != null) Module1.delete(v->pGradients);
                             Module1.delete(v);
                             pVolumeData = null;
                         }
@@ -732,12 +732,12 @@ namespace VolVis
             // closing is idempotent.
             if (v != null)
             {
-                if (v->nTexId != null)
-                    Module1.delete(v->nTexId);
-                if (v->nTexId2 != null)
-                    Module1.delete(v->nTexId2);
-                if (v->nTexFBO != null)
-                    Module1.delete(v->nTexFBO);
+                if (v->pVoxels != null)
+                    Module1.delete(v->pVoxels);
+                if (v->pResampled != null)
+                    Module1.delete(v->pResampled);
+                if (v->pGradients != null)
+                    Module1.delete(v->pGradients);
                 Module1.delete(v);
 
             }
