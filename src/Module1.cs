@@ -1101,7 +1101,7 @@ partial class Module1
 
     internal unsafe static VolVis.ShaderProgram._Shader* InitShader(VolVis.ShaderProgram._Shader* shader, uint nType, std.NativeWideString* strSourceFile)
     {
-        *(uint*)shader = CreateShader(nType, strSourceFile);
+        shader->nShaderId = CreateShader(nType, strSourceFile);
         return shader;
     }
 
@@ -1113,7 +1113,7 @@ partial class Module1
 
     internal unsafe static uint GetProgramId(VolVis.ShaderProgram* program)
     {
-        return *(uint*)program;
+        return program->nProgramId;
     }
 
     /// <summary>
@@ -1155,7 +1155,7 @@ partial class Module1
     {
         InitFragmentShader(&program->fragmentShader, strSourceFile);
         uint id = glCreateProgram();
-        *(uint*)program = id;
+        program->nProgramId = id;
         glAttachShader(id, program->fragmentShader.nShaderId);
         glLinkProgram(id);
         int status;
@@ -1173,7 +1173,7 @@ partial class Module1
 
     internal unsafe static void ReleaseShaderProgram(VolVis.ShaderProgram* program)
     {
-        glDeleteProgram(*(uint*)program);
+        glDeleteProgram(program->nProgramId);
         glDeleteShader(program->fragmentShader.nShaderId);
     }
 
@@ -1449,7 +1449,7 @@ partial class Module1
 
     internal unsafe static VolVis.ShaderProgram.FragmentShader* InitFragmentShader(VolVis.ShaderProgram.FragmentShader* shader, std.NativeWideString* strSourceFile)
     {
-        *(uint*)shader = CreateShader(35632u, strSourceFile);
+        shader->nShaderId = CreateShader(35632u, strSourceFile);
         return shader;
     }
 
@@ -1497,7 +1497,7 @@ partial class Module1
     /// </summary>
     internal unsafe static void* DisposeTransferFunction(VolVis.TransferFunction* transfer, uint flags)
     {
-        ReleaseNativeVector((std.NativeVector*)transfer);
+        ReleaseNativeVector(&transfer->points);
         if ((flags & 1u) != 0u)
         {
             delete((void*)transfer);
@@ -1520,7 +1520,7 @@ partial class Module1
 
     internal unsafe static void ResetTransferFunction(VolVis.TransferFunction* transfer)
     {
-        ReleaseNativeVector((std.NativeVector*)transfer);
+        ReleaseNativeVector(&transfer->points);
     }
 
     /// <summary>
@@ -1528,7 +1528,7 @@ partial class Module1
     /// </summary>
     internal unsafe static VolVis.TransferFunction* ConstructTransferFunction(VolVis.TransferFunction* transfer)
     {
-        std.NativeVector* points = (std.NativeVector*)transfer;
+        std.NativeVector* points = &transfer->points;
         points->capacity = 0;
         points->first = null;
         points->last = null;
@@ -1552,7 +1552,7 @@ partial class Module1
     /// </summary>
     internal unsafe static void ClearTransferFunction(VolVis.TransferFunction* transfer)
     {
-        std.NativeVector* points = (std.NativeVector*)transfer;
+        std.NativeVector* points = &transfer->points;
         points->last = points->first;
         UpdateTransferFunction(transfer);
     }
@@ -1574,7 +1574,7 @@ partial class Module1
     /// </summary>
     internal unsafe static int AddTransferEntry(VolVis.TransferFunction* transfer, int density, VolVis.Colour* colour)
     {
-        std.NativeVector* points = (std.NativeVector*)transfer;
+        std.NativeVector* points = &transfer->points;
         std.ColourMap.value_type* position = points->first;
         while (position != points->last && position->first < density)
         {
@@ -1618,8 +1618,8 @@ partial class Module1
     /// </summary>
     internal unsafe static void UpdateTransferFunction(VolVis.TransferFunction* transfer)
     {
-        std.NativeVector* points = (std.NativeVector*)transfer;
-        float* rgba = GetTransferOpacityPointer(transfer);
+        std.NativeVector* points = &transfer->points;
+        float* rgba = GetTransferRgbaPointer(transfer);
         std.ColourMap.value_type* next = points->first;
         for (int density = 0; density < 4096; density++, rgba += 4)
         {
@@ -1658,19 +1658,18 @@ partial class Module1
     }
 
     /// <summary>
-    /// The iterator stores the container pointer at offset 0 and, one pointer further on, the first
-    /// position, copied from the transfer's field at that same offset.
+    /// The iterator holds the transfer's control points and the first of them.
     /// </summary>
     internal unsafe static std.ColourMap.iterator* GetTransferBeginIterator(VolVis.TransferFunction* transfer, std.ColourMap.iterator* result)
     {
-        *(void**)((byte*)result + sizeof(void*)) = *(void**)((byte*)transfer + sizeof(void*));
-        *(void**)result = transfer;
+        result->ptr = transfer->points.first;
+        result->container = &transfer->points;
         return result;
     }
 
     internal unsafe static std.ColourMap.iterator* FindTransferEntry(VolVis.TransferFunction* transfer, std.ColourMap.iterator* result, int key, int tolerance)
     {
-        FindNearestEntry(result, (std.NativeVector*)transfer, key, tolerance);
+        FindNearestEntry(result, &transfer->points, key, tolerance);
         return result;
     }
 
@@ -1695,11 +1694,11 @@ partial class Module1
     }
 
     /// <summary>
-    /// The opacity value sits right after the native vector header.
+    /// The RGBA table sits right after the control points.
     /// </summary>
-    internal unsafe static float* GetTransferOpacityPointer(VolVis.TransferFunction* transfer)
+    internal unsafe static float* GetTransferRgbaPointer(VolVis.TransferFunction* transfer)
     {
-        return (float*)((byte*)transfer + sizeof(std.NativeVector));
+        return transfer->rgba;
     }
 
     internal unsafe static std.ColourMap.const_iterator* AdvanceConstIterator(std.ColourMap.const_iterator* position)

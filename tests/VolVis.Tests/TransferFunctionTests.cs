@@ -28,7 +28,7 @@ namespace VolVis.Tests
         public void DefaultFunctionRisesFromTransparentBlackToOpaqueWhite()
         {
             TransferFunction* transfer = NewFunction();
-            float* rgba = Module1.GetTransferOpacityPointer(transfer);
+            float* rgba = Module1.GetTransferRgbaPointer(transfer);
             Assert.Equal(new[] { 0, 4095 }, Densities(transfer));
             Assert.Equal(new[] { 0f, 0f, 0f, 0f }, new[] { rgba[0], rgba[1], rgba[2], rgba[3] });
             Assert.Equal(1f, rgba[4095 * 4 + 3]);
@@ -53,7 +53,7 @@ namespace VolVis.Tests
             Assert.Equal(6, Densities(transfer).Length);
 
             Module1.UpdateTransferFunction(transfer);
-            float* rgba = Module1.GetTransferOpacityPointer(transfer);
+            float* rgba = Module1.GetTransferRgbaPointer(transfer);
             Assert.Equal(new[] { 0.5f, 0f, 0.5f, 0.75f }, new[] { rgba[1000 * 4], rgba[1000 * 4 + 1], rgba[1000 * 4 + 2], rgba[1000 * 4 + 3] });
             Assert.Equal(0.25f, rgba[250 * 4 + 3]);
 
@@ -85,7 +85,7 @@ namespace VolVis.Tests
                 Program.Call(form, "histogramLabel_MouseMove", label, new MouseEventArgs(MouseButtons.Left, 0, right / 2, bottom / 2, 0));
                 Program.Call(form, "histogramLabel_MouseUp", label, new MouseEventArgs(MouseButtons.Left, 1, right / 2, bottom / 2, 0));
                 Assert.InRange(Densities(transfer)[1], 2030, 2066);
-                Assert.Equal(0.5f, Module1.GetTransferOpacityPointer(transfer)[4095 * 4 + 3], 1);
+                Assert.Equal(0.5f, Module1.GetTransferRgbaPointer(transfer)[4095 * 4 + 3], 1);
 
                 // A click where no handle is adds a point there.
                 Cursor.Position = label.PointToScreen(new Point(right / 4, bottom / 4));
