@@ -1105,7 +1105,6 @@ partial class Module1
         return shader;
     }
 
-    [return: global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)]
     internal unsafe static bool LinkShaderProgram(VolVis.ShaderProgram* program, std.NativeWideString* strSourceFile)
     {
         return BuildShaderProgram(program, strSourceFile);
@@ -1150,7 +1149,6 @@ partial class Module1
     /// program, whose id goes to the first. False, with the linker's log written to the error
     /// output, when linking fails.
     /// </summary>
-    [return: global::System.Runtime.InteropServices.MarshalAs(global::System.Runtime.InteropServices.UnmanagedType.U1)]
     internal unsafe static bool BuildShaderProgram(VolVis.ShaderProgram* program, std.NativeWideString* strSourceFile)
     {
         InitFragmentShader(&program->fragmentShader, strSourceFile);

@@ -145,7 +145,7 @@ namespace VolVis {
         /// The GL context is deleted before the window handle goes away; base.Dispose still runs if
         /// deletion throws.
         /// </summary>
-        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing) {
+        protected override void Dispose(bool disposing) {
             if (disposing) {
                 try {
                     this.DeleteRenderContext();

@@ -156,12 +156,10 @@ namespace VolVis {
             }
         }
 
-        [return: MarshalAs(UnmanagedType.U1)]
         public bool get32BitFBO() {
             return this.b32BitFBO;
         }
 
-        [return: MarshalAs(UnmanagedType.U1)]
         public bool getInterleave() {
             return this.bInterleave;
         }
@@ -225,13 +223,13 @@ namespace VolVis {
         /// A precision change reallocates the framebuffer textures, so it must not happen during a
         /// paint.
         /// </summary>
-        public unsafe void set32BitFBO([MarshalAs(UnmanagedType.U1)] bool enable) {
+        public unsafe void set32BitFBO(bool enable) {
             this.b32BitFBO = enable;
             this.updateFrameBufferObjects();
             this.Invalidate();
         }
 
-        public unsafe void setInterleave([MarshalAs(UnmanagedType.U1)] bool interleave) {
+        public unsafe void setInterleave(bool interleave) {
             this.bInterleave = interleave;
             this.Invalidate();
         }
@@ -581,7 +579,7 @@ namespace VolVis {
         /// Volume and GL objects are released before the base class deletes the render context;
         /// base.Dispose still runs if that throws.
         /// </summary>
-        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing) {
+        protected override void Dispose(bool disposing) {
             if (disposing) {
                 try {
                     this.ReleaseResources();
