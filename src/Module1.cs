@@ -856,15 +856,15 @@ partial class Module1
     }
 
     /// <summary>
-    /// Deletes the source, resampled and gradient buffers from offset 48 and skips any
+    /// Deletes the source, resampled and gradient buffers, which lie in a row, and skips any
     /// that are null. The header itself is not released here.
     /// </summary>
     internal unsafe static void FreeVolumeData(VolVis.VolumeData* volume)
     {
-        byte* fields = (byte*)volume;
-        for (int offset = 48; offset <= 48 + 2 * sizeof(void*); offset += sizeof(void*))
+        ushort** buffers = &volume->pVoxels;
+        for (int i = 0; i < 3; i++)
         {
-            void* buffer = *(void**)(fields + offset);
+            void* buffer = buffers[i];
             if (buffer != null)
             {
                 delete(buffer);
